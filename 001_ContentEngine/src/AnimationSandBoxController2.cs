@@ -1,0 +1,11 @@
+using DG.Tweening;
+using UnityEngine;
+
+/// <summary>
+/// Declares no members, so attaching it adds no behaviour.
+/// </summary>
+public class AnimationSandBoxController2 : MonoBehaviour
+{
+
+
+}

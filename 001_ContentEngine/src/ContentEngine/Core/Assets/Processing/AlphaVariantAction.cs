@@ -1,0 +1,7 @@
+namespace ContentEngine.Core.Assets.Processing
+{
+    public class AlphaVariantAction : VariantAction
+    {
+        public float Percent { get; set; }  
+    }
+}

@@ -1,0 +1,7 @@
+namespace ContentEngine.Core.Assets.Processing
+{
+    public class BlurVariantAction : VariantAction
+    {
+        public float Radius { get; set; }
+    }
+}

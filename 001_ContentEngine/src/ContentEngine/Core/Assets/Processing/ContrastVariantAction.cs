@@ -1,0 +1,7 @@
+namespace ContentEngine.Core.Assets.Processing
+{
+    public class ContrastVariantAction : VariantAction
+    {
+        public float PercentToChangeBy { get; set; }
+    }
+}

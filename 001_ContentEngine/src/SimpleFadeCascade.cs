@@ -1,0 +1,15 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds no behaviour.
+/// </summary>
+public class SimpleFadeCascade : MonoBehaviour {
+	void Start () {
+
+	}
+	
+
+	void Update () {
+		
+	}
+}
