@@ -58,7 +58,7 @@ public class DataBoundObjects<DataType, BoundType> where DataType: class where B
     /// </summary>
     public void Update(List<DataType> newList)
     {
-        var diff = ListExtensions.Diff(currentList, newList);
+        var diff = PELVENIX.Utility.ListExtensions.Diff(currentList, newList);
 
         for (var i = 0; i < diff.inFirstListOnly.Count; i++)
         {

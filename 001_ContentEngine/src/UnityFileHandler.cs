@@ -57,9 +57,21 @@ public class UnityFileHandler : FileSystemJSONStore.IFileHandler
         }
     }
 
+    /// <summary>
+    /// Missing parent directories are created before the stream is opened.
+    /// </summary>
     public Stream GetWriteStream(string path)
     {
-        return UnifiedIO.File.GetWriteStream(Path.Combine(this.rootPath, path));
+        var pathToSaveTo = Path.Combine(this.rootPath, path);
+
+        var dirName = Path.GetDirectoryName(pathToSaveTo);
+
+        if (!UnifiedIO.Directory.Exists(dirName))
+        {
+            UnifiedIO.Directory.Create(dirName);
+        }
+
+        return UnifiedIO.File.GetWriteStream(pathToSaveTo);
     }
 
     /// <summary>

@@ -193,7 +193,7 @@ namespace ContentEngine.App
                 {
                     using (var jWriter = new JsonTextWriter(sWriter))
                     {
-                        JObject jObj = JObject.FromObject(item);
+                        JObject jObj = JObject.FromObject(item, Json.Serializer);
 
                         string typeSignature = item.GetType().AssemblyQualifiedName;
                         // IndexOf returns -1 when ", Version" is absent, making Substring throw.

@@ -14,7 +14,7 @@ namespace ContentEngine.App
 
     // This means that changes made during sync to the device won't show up synchronously. Instead, they'll show up
     // through the events that are used to manage the local cache of documents.
-    public class StandardRepo : IRepo<IPoco, Guid>
+    public class StandardRepo : IRepo<IPoco, Guid>, ISyncable
     {
         public StandardRepo()
         {

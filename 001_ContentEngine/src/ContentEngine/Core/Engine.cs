@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Bson;
 
 using ContentEngine.Core.Caches;
-using ContentEngine.Core.Models;
 using ContentEngine.Core.Interfaces;
 
 namespace ContentEngine.Core

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
-using ContentEngine.Core.ContentModel;
 using System.Collections;
 using System.Linq;
 using System;

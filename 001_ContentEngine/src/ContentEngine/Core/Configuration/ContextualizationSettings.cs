@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ContentEngine.Core.Interfaces;
 using ContentEngine.Core.Tags;
-using ContentEngine.Shared.Tags;
 using ContentEngine.Core.References;
 using System.Linq;
 

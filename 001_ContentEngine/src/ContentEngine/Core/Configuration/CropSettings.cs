@@ -3,7 +3,6 @@ using ContentEngine.Core.Interfaces;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using ContentEngine.Core.Assets.Processing;
-using ContentEngine.Shared.Tags;
 
 namespace ContentEngine.Core.Configuration
 {

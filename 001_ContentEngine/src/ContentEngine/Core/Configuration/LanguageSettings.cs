@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using ContentEngine.Core.Interfaces;
 using ContentEngine.Core.Tags;
-using ContentEngine.Shared.Tags;
 using ContentEngine.Core.Assets;
 using ContentEngine.Core.References;
-using ContentEngine.Shared.Helpers;
 using System.Linq;
 using Newtonsoft.Json;
 

@@ -1,12 +1,9 @@
 using ContentEngine.Core;
 using ContentEngine.Core.Assets;
-using ContentEngine.Core.ContentModel;
 using ContentEngine.Core.Helpers;
 using ContentEngine.Core.Interfaces;
 using ContentEngine.Core.Queries;
-using ContentEngine.Core.Repositories;
 using ContentEngine.Core.Tags;
-using ContentEngine.Core.Types;
 using System;
 using System.Collections.Generic;
 using System.Linq;
