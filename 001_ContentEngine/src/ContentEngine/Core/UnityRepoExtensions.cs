@@ -36,6 +36,11 @@ namespace ContentEngine.Core
 			return poco;
 		}
 
+		public static IPoco CreatePoco(this IRepo<IPoco, Guid> repo, Type t)
+		{
+			return CreatePoco(repo, t, false, false);
+		}
+
 		public static IPoco CreatePoco(this IRepo<IPoco, Guid> repo, Type t, bool temp, bool local)
 		{
 			var id = Guid.NewGuid();

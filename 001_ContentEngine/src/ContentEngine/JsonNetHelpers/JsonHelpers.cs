@@ -190,6 +190,13 @@ namespace ContentEngine.JsonNetHelpers
             {
                return TypeUtility.GetUniquePocoTypeByName(typeName,assemblyName);
              }
+
+            // Writes "$type" as "Namespace.Type, Assembly", the form BindToType reads back.
+            public override void BindToName(Type serializedType, out string assemblyName, out string typeName)
+            {
+                assemblyName = serializedType.Assembly.GetName().Name;
+                typeName = serializedType.FullName;
+            }
         }
 
     }

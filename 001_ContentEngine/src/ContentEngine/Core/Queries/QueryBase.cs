@@ -34,17 +34,15 @@ namespace ContentEngine.Core.Queries
         public abstract bool ShouldPocoBeInResults(IPoco candidate);
 
         /// <summary>
-        /// This is static per closed type, so each QueryBase&lt;T&gt; keeps its own cache. The
-        /// first read falls back to the cache of QueryBase&lt;IPoco&gt; and stores it for T, so
-        /// later changes there no longer reach that T.
+        /// This is static per closed type, so each QueryBase&lt;T&gt; may keep its own cache. Until
+        /// one is set for T, reads fall back to the cache of QueryBase&lt;IPoco&gt;, so a new cache
+        /// set there reaches that T too.
         /// </summary>
         public static ICache<IPoco, Guid> ActiveCache
         {
             get
             {
-                var cache = currentCache ?? QueryBase<IPoco>.currentCache;
-                currentCache = cache;
-                return cache;
+                return currentCache ?? QueryBase<IPoco>.currentCache;
             }
             set
             {

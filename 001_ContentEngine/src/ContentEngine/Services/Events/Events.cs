@@ -267,7 +267,7 @@ namespace ContentEngine.Services.Events
                 for (int i = 0; i < changed.Count; i++)
                 {
                     if (changed[i] != null && type == DataEvents.EventTypes.PocoDeleted ||
-                    !existingObjSub.PassesFilters(type, changed[i]))
+                    !query.ShouldPocoBeInResults(changed[i]))
                     {
                         _value.Remove(changed[i] as T);
 
@@ -282,8 +282,9 @@ namespace ContentEngine.Services.Events
         }
         protected virtual void onCandidateObjChanged(DataEvents.EventTypes type, IList<IPoco> changed)
         {
-            if (type == DataEvents.EventTypes.PocoAdded ||
-                type == DataEvents.EventTypes.PocoChanged)
+            // Before the first read there are no results to follow; that read finds the poco.
+            if (_value != null && (type == DataEvents.EventTypes.PocoAdded ||
+                type == DataEvents.EventTypes.PocoChanged))
             { 
                 bool includesCandidate = false;
                 List<IPoco> addedPocos = null;
