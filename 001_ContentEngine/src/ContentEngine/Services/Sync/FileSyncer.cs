@@ -119,7 +119,7 @@ namespace ContentEngine.Services.Sync
             }
             // With an empty queue no workers start, so finish is reported at once right after
             // start.
-            if (_sourceQueue.Count == 0 && SyncFinished != null)
+            if (filesToSync == 0 && SyncFinished != null)
             {
                 SyncFinished();
             }
