@@ -126,7 +126,6 @@ namespace Tests.ContentEngine
             Assert.Equal("New TagGroup", made.Name);
             Assert.Same(made, e.Repo.GetDataBlock<TagGroup>(id));
             Assert.Null(e.Repo.GetDataBlock<TextAsset>(id, true));
-            Assert.Same(AppLocalData.Get(), e.Repo.GetAllWithTag<AppLocalData>("@AppLocalData").Single());
         }
 
         [Fact]

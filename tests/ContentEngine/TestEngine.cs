@@ -61,6 +61,7 @@ namespace Tests.ContentEngine
             Repo.Dispose();
             CE.Data = null;
             CE.Files = null;
+            QueryBase<IPoco>.ActiveCache = null;
             try { Directory.Delete(Root, true); } catch (IOException) { }
         }
     }
