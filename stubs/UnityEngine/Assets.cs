@@ -1,5 +1,5 @@
 // Stand-in for Unity's assets: Resources (served from what the host registers with Host.AddResource), TextAsset,
-// Texture/Texture2D (LoadImage reads a PNG or JPEG's size; nothing is decoded), Sprite, Font, AssetBundle, and audio
+// Texture/Texture2D (LoadImage reads a PNG or JPEG's size; nothing is decoded), Sprite, Font, Material, AssetBundle, and audio
 // (AudioClip, AudioSource: play state, volume, loop and pitch on simulated time; nothing is heard).
 using System;
 using System.Linq;
@@ -77,7 +77,13 @@ namespace UnityEngine
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { m_Texture = texture, m_Rect = rect }; }
     }
 
-    public class Font : Object { }
+    public class Font : Object
+    {
+        [SerializeField] Material m_Material;
+        public Material material { get { return m_Material; } set { m_Material = value; } }
+    }
+
+    public class Material : Object { }
 
     // Only checks for an asset bundle's signature; nothing in it is read.
     public class AssetBundle : Object
@@ -92,6 +98,7 @@ namespace UnityEngine
     {
         [SerializeField] int m_Samples, m_Channels, m_Frequency;
         public float length { get { return m_Frequency == 0 ? 0 : (float)m_Samples / m_Frequency; } }
+        public bool UnloadAudioData() { return true; }
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
             return new AudioClip { name = name, m_Samples = lengthSamples, m_Channels = channels, m_Frequency = frequency };
@@ -103,7 +110,7 @@ namespace UnityEngine
     {
         [SerializeField] AudioClip m_Clip;
         [SerializeField] float m_Volume = 1, m_Pitch = 1;
-        [SerializeField] bool m_Loop;
+        [SerializeField] bool m_Loop, m_PlayOnAwake = true;
         [NonSerialized] bool m_Playing;
         [NonSerialized] float m_StartTime;
 
@@ -111,6 +118,7 @@ namespace UnityEngine
         public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
         public float pitch { get { return m_Pitch; } set { m_Pitch = value; } }
         public bool loop { get { return m_Loop; } set { m_Loop = value; } }
+        public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
         public bool isPlaying
         {
             get { return m_Playing && m_Clip && enabled && gameObject.activeInHierarchy && (m_Loop || (Time.time - m_StartTime) * Math.Abs(m_Pitch) < m_Clip.length); }

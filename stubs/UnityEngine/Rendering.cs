@@ -1,5 +1,5 @@
 // Stand-in for Unity's rendering and physics side: Camera (a plain perspective model), Canvas (a screen-space root
-// canvas is sized and placed to fill its screen area, as Unity does), SpriteRenderer, and physics queries with no
+// canvas is sized and placed to fill its screen area, as Unity does), renderers and TextMesh, and physics queries with no
 // physics (nothing is ever hit). Nothing is drawn.
 using System;
 using System.Linq;
@@ -88,7 +88,30 @@ namespace UnityEngine
         }
     }
 
-    public class Renderer : Component { }
+    public enum TextAnchor { MiddleCenter = 4 }
+
+    public class Renderer : Component
+    {
+        [SerializeField] Material m_SharedMaterial;
+        public Material sharedMaterial { get { return m_SharedMaterial; } set { m_SharedMaterial = value; } }
+    }
+
+    public class MeshRenderer : Renderer { }
+
+    [RequireComponent(typeof(MeshRenderer))]
+    public sealed class TextMesh : Component
+    {
+        [SerializeField] Font m_Font;
+        [SerializeField] TextAnchor m_Anchor;
+        [SerializeField] int m_FontSize;
+        [SerializeField] Color m_Color = Color.white;
+        [SerializeField] string m_Text = "";
+        public Font font { get { return m_Font; } set { m_Font = value; } }
+        public TextAnchor anchor { get { return m_Anchor; } set { m_Anchor = value; } }
+        public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
+        public Color color { get { return m_Color; } set { m_Color = value; } }
+        public string text { get { return m_Text; } set { m_Text = value; } }
+    }
 
     public sealed class SpriteRenderer : Renderer
     {

@@ -48,9 +48,15 @@ namespace UnityEngine
             return new Vector3(s.x == 0 ? 0 : v.x / s.x, s.y == 0 ? 0 : v.y / s.y, s.z == 0 ? 0 : v.z / s.z);
         }
 
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
+        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self) { Rotate(Quaternion.Euler(eulers), relativeTo); }
+        public void Rotate(float xAngle, float yAngle, float zAngle) { Rotate(Quaternion.Euler(xAngle, yAngle, zAngle), Space.Self); }
+        public void Rotate(Vector3 axis, float angle)
         {
-            var q = Quaternion.Euler(eulers);
+            var a = axis.normalized * (float)Math.Sin(angle * Mathf.Deg2Rad / 2);
+            Rotate(new Quaternion(a.x, a.y, a.z, (float)Math.Cos(angle * Mathf.Deg2Rad / 2)), Space.Self);
+        }
+        void Rotate(Quaternion q, Space relativeTo)
+        {
             if (relativeTo == Space.Self) localRotation = m_LocalRotation * q;
             else rotation = q * rotation;
         }
