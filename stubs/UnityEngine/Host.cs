@@ -1,5 +1,5 @@
 // Not a Unity name: the host's side of the engine stand-in (Unity's player loop). The host (player/ or a test) runs
-// frames on simulated time, quits, resets all engine state, registers Resources assets and presses keys, buttons
+// frames on simulated time (tweens included), quits, resets all engine state, registers Resources assets and presses keys, buttons
 // and IMGUI buttons. Also Unity's coroutine types (Coroutine, YieldInstruction, WaitForSeconds, ...).
 using System;
 using System.Collections;
@@ -37,6 +37,7 @@ namespace UnityEngine
             SendAll("Update");
             RunInvokes();
             RunCoroutines(false);
+            DG.Tweening.DOTween.Update(Time.deltaTime);
             SendAll("LateUpdate");
             GUI.BeginPass();
             SendAll("OnGUI");
@@ -94,6 +95,7 @@ namespace UnityEngine
             Screen.Reset();
             Application.Reset();
             GUI.Reset();
+            DG.Tweening.DOTween.Reset();
         }
 
         /// <summary>Registers an asset for Resources.Load(path) (path without extension, as Unity's). A GameObject becomes
