@@ -13,7 +13,6 @@ namespace UnityEngine.EventSystems
         protected virtual void OnEnable() { }
         protected virtual void Start() { }
         protected virtual void OnDisable() { }
-        protected virtual void OnDestroy() { }
         public virtual bool IsActive() { return isActiveAndEnabled; }
     }
 
@@ -38,8 +37,6 @@ namespace UnityEngine.EventSystems
     public struct RaycastResult
     {
         public GameObject gameObject;
-        public int depth;
-        public Vector2 screenPosition;
     }
 
     public class EventSystem : UIBehaviour
@@ -55,7 +52,7 @@ namespace UnityEngine.EventSystems
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
             raycastResults.Clear();
-            var hits = new List<(RaycastResult result, bool overlay)>();
+            var hits = new List<(RaycastResult result, int depth, bool overlay)>();
             foreach (var canvas in FindObjectsOfType<Canvas>())
             {
                 if (!canvas.enabled || (canvas.transform.parent != null && canvas.transform.parent.GetComponentInParent<Canvas>() != null)) continue;
@@ -66,10 +63,10 @@ namespace UnityEngine.EventSystems
                     depth++;
                     if (!g.enabled || !g.raycastTarget) continue;
                     if (!RectTransformUtility.ScreenPointToLocalPointInRectangle(g.rectTransform, eventData.position, cam, out var local) || !g.rectTransform.rect.Contains(local)) continue;
-                    hits.Add((new RaycastResult { gameObject = g.gameObject, depth = depth, screenPosition = eventData.position }, cam == null));
+                    hits.Add((new RaycastResult { gameObject = g.gameObject }, depth, cam == null));
                 }
             }
-            raycastResults.AddRange(hits.OrderByDescending(h => h.overlay).ThenByDescending(h => h.result.depth).Select(h => h.result));
+            raycastResults.AddRange(hits.OrderByDescending(h => h.overlay).ThenByDescending(h => h.depth).Select(h => h.result));
         }
     }
 }

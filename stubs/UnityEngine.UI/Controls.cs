@@ -10,7 +10,7 @@ namespace UnityEngine.UI
     [Serializable]
     public struct ColorBlock
     {
-        public Color normalColor, highlightedColor, pressedColor, disabledColor;
+        public Color normalColor, disabledColor;
         public static ColorBlock defaultColorBlock
         {
             get
@@ -18,8 +18,6 @@ namespace UnityEngine.UI
                 return new ColorBlock
                 {
                     normalColor = Color.white,
-                    highlightedColor = new Color(0.9607843f, 0.9607843f, 0.9607843f, 1),
-                    pressedColor = new Color(0.78431374f, 0.78431374f, 0.78431374f, 1),
                     disabledColor = new Color(0.78431374f, 0.78431374f, 0.78431374f, 0.5019608f),
                 };
             }
@@ -33,7 +31,6 @@ namespace UnityEngine.UI
         [SerializeField] Graphic m_TargetGraphic;
         public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; } }
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-        public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
         public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
         public virtual bool IsInteractable() { return m_Interactable; }
     }

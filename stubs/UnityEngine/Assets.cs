@@ -1,5 +1,5 @@
 // Stand-in for Unity's assets: Resources (served from what the host registers with Host.AddResource), TextAsset,
-// Texture/Texture2D (LoadImage reads a PNG or JPEG's size; nothing is decoded), Sprite, Font, Material, AssetBundle, and audio
+// Texture/Texture2D (LoadImage reads a PNG or JPEG's size; nothing is decoded), Font, Material, AssetBundle, and audio
 // (AudioClip, AudioSource: play state, volume, loop and pitch on simulated time; nothing is heard).
 using System;
 using System.Linq;
@@ -66,15 +66,6 @@ namespace UnityEngine
         }
         static int BigEndian(byte[] d, int at, int n) { int v = 0; for (int i = 0; i < n; i++) v = (v << 8) | d[at + i]; return v; }
         bool SetImage(byte[] data, int w, int h) { m_Width = w; m_Height = h; m_Data = data; return true; }
-    }
-
-    public sealed class Sprite : Object
-    {
-        [SerializeField] Texture2D m_Texture;
-        [SerializeField] Rect m_Rect;
-        public Texture2D texture { get { return m_Texture; } }
-        public Rect rect { get { return m_Rect; } }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { m_Texture = texture, m_Rect = rect }; }
     }
 
     public class Font : Object

@@ -21,7 +21,7 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> s_Messages = new Dictionary<(Type, string), MethodInfo>();
         internal static bool s_QuitRequested;
 
-        internal class Invocation { public MonoBehaviour owner; public string method; public float due, rate; }
+        internal class Invocation { public MonoBehaviour owner; public string method; public float due; }
 
         /// <summary>True once Quit ran (or Application.Quit was called during a frame); frames no longer run.</summary>
         public static bool HasQuit { get; private set; }
@@ -170,7 +170,7 @@ namespace UnityEngine
             foreach (var inv in s_Invokes.ToArray())
             {
                 if (!s_Invokes.Contains(inv) || inv.due > Time.time || !inv.owner.gameObject.activeInHierarchy) continue;
-                if (inv.rate > 0) inv.due += inv.rate; else s_Invokes.Remove(inv);
+                s_Invokes.Remove(inv);
                 Send(inv.owner, inv.method);
             }
         }
@@ -279,7 +279,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { m_Owner = owner, m_Root = routine, m_MethodName = methodName };
+            var c = new Coroutine { m_Owner = owner, m_Root = routine };
             c.m_Stack.Push(routine);
             s_Coroutines.Add(c);
             Advance(c);
@@ -346,7 +346,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour m_Owner;
         internal IEnumerator m_Root;
-        internal string m_MethodName;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal object m_Wait;
         internal int m_WaitFrame;
@@ -374,6 +373,5 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
     }
 }

@@ -30,7 +30,6 @@ namespace UnityEngine
             set { if (this is Component c && c.m_GameObject is not null) c.m_GameObject.m_Name = value; else m_Name = value; }
         }
         public HideFlags hideFlags { get { return m_HideFlags; } set { m_HideFlags = value; } }
-        public int GetInstanceID() { return m_InstanceID; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         // A destroyed object compares equal to null, as in Unity.
@@ -77,7 +76,6 @@ namespace UnityEngine
         [NonSerialized] internal bool m_IsAsset;
         [SerializeField] internal bool m_Active = true;
         [SerializeField] string m_Tag = "Untagged";
-        [SerializeField] int m_Layer;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, new Type[0]) { }
@@ -92,7 +90,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public Transform transform { get { return (Transform)m_Components[0]; } }
         public string tag { get { return m_Tag; } set { m_Tag = value; } }
-        public int layer { get { return m_Layer; } set { m_Layer = value; } }
         public bool CompareTag(string tag) { return m_Tag == tag; }
 
         public bool activeSelf { get { return m_Active; } }
@@ -169,7 +166,7 @@ namespace UnityEngine
         // Finds an active object by name, or by a path "a/b/c" from a root object.
         public static GameObject Find(string name)
         {
-            var parts = name.Split('/');
+            var parts = name.TrimStart('/').Split('/');
             foreach (var go in Host.s_Objects.ToArray())
             {
                 if (!go.activeInHierarchy || go.name != parts[parts.Length - 1]) continue;
@@ -235,16 +232,10 @@ namespace UnityEngine
         }
         public void StopCoroutine(IEnumerator routine) { Host.StopCoroutines(this, c => c.m_Root == routine); }
         public void StopCoroutine(Coroutine routine) { Host.StopCoroutines(this, c => c == routine); }
-        public void StopCoroutine(string methodName) { Host.StopCoroutines(this, c => c.m_MethodName == methodName); }
         public void StopAllCoroutines() { Host.StopCoroutines(this, c => true); }
 
         public void Invoke(string methodName, float time) { Host.s_Invokes.Add(new Host.Invocation { owner = this, method = methodName, due = Time.time + time }); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Host.s_Invokes.Add(new Host.Invocation { owner = this, method = methodName, due = Time.time + time, rate = repeatRate }); }
         public void CancelInvoke() { Host.s_Invokes.RemoveAll(i => i.owner == this); }
-        public void CancelInvoke(string methodName) { Host.s_Invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-        public bool IsInvoking(string methodName) { return Host.s_Invokes.Any(i => i.owner == this && i.method == methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class ScriptableObject : Object
@@ -281,7 +272,6 @@ namespace UnityEngine
             var go = new GameObject(src.name, src.transform is RectTransform ? new[] { typeof(RectTransform) } : new Type[0]);
             go.m_Active = src.m_Active;
             go.tag = src.tag;
-            go.layer = src.layer;
             go.hideFlags = src.hideFlags;
             map[src] = go;
             foreach (var c in src.m_Components)

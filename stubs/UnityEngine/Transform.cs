@@ -63,7 +63,6 @@ namespace UnityEngine
 
         // ---- hierarchy ----
         public Transform parent { get { return m_Parent; } set { SetParent(value); } }
-        public Transform root { get { var t = this; while (t.m_Parent is not null) t = t.m_Parent; return t; } }
         public int childCount { get { return m_Children.Count; } }
         public Transform GetChild(int index) { return m_Children[index]; }
 
@@ -104,22 +103,14 @@ namespace UnityEngine
             return t;
         }
         public Transform FindChild(string n) { return Find(n); }
-        public bool IsChildOf(Transform parent)
-        {
-            for (var t = this; t is not null; t = t.m_Parent) if (ReferenceEquals(t, parent)) return true;
-            return false;
-        }
 
         public int GetSiblingIndex() { return m_Parent is null ? 0 : m_Parent.m_Children.IndexOf(this); }
-        public void SetSiblingIndex(int index)
+        public void SetAsLastSibling()
         {
             if (m_Parent is null) return;
-            var list = m_Parent.m_Children;
-            list.Remove(this);
-            list.Insert(Mathf.Clamp(index, 0, list.Count), this);
+            m_Parent.m_Children.Remove(this);
+            m_Parent.m_Children.Add(this);
         }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
         public IEnumerator GetEnumerator() { return m_Children.ToList().GetEnumerator(); }
     }
@@ -127,8 +118,6 @@ namespace UnityEngine
     // The rect and position follow the parent RectTransform's rect, as Unity's anchors do.
     public sealed class RectTransform : Transform
     {
-        public enum Axis { Horizontal, Vertical }
-
         [SerializeField] Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
         [SerializeField] Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
         [SerializeField] Vector2 m_AnchoredPosition;
@@ -182,15 +171,6 @@ namespace UnityEngine
                 sizeDelta = m_SizeDelta + d;
                 anchoredPosition = m_AnchoredPosition + Vector2.Scale(d, m_Pivot);
             }
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            var parent = ParentRect.size;
-            var s = m_SizeDelta;
-            if (axis == Axis.Horizontal) s.x = size - parent.x * (m_AnchorMax.x - m_AnchorMin.x);
-            else s.y = size - parent.y * (m_AnchorMax.y - m_AnchorMin.y);
-            sizeDelta = s;
         }
     }
 

@@ -10,11 +10,12 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         internal static int s_InFlight;
         static readonly HttpClient s_Http = new HttpClient();
 
+        readonly string m_Url;
         volatile bool m_Done;
         byte[] m_Bytes = new byte[0];
         string m_Error;
@@ -22,7 +23,7 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            this.url = url;
+            m_Url = url;
             if (url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
             {
                 Interlocked.Increment(ref s_InFlight);
@@ -39,7 +40,7 @@ namespace UnityEngine
         {
             try
             {
-                using (var response = await s_Http.GetAsync(url))
+                using (var response = await s_Http.GetAsync(m_Url))
                 {
                     m_Bytes = await response.Content.ReadAsByteArrayAsync();
                     m_Headers["STATUS"] = "HTTP/" + response.Version + " " + (int)response.StatusCode + " " + response.ReasonPhrase;
@@ -56,13 +57,11 @@ namespace UnityEngine
             }
         }
 
-        public string url { get; }
         public bool isDone { get { return m_Done; } }
         public string error { get { return m_Done ? m_Error : null; } }
         public byte[] bytes { get { return m_Done ? m_Bytes : new byte[0]; } }
         public string text { get { return Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF'); } }
         public Dictionary<string, string> responseHeaders { get { return m_Done ? m_Headers : new Dictionary<string, string>(); } }
         public override bool keepWaiting { get { return !m_Done; } }
-        public void Dispose() { }
     }
 }
