@@ -87,12 +87,12 @@ namespace UnityEngine
 
     public sealed class AudioClip : Object
     {
-        [SerializeField] int m_Samples, m_Channels, m_Frequency;
+        [SerializeField] int m_Samples, m_Frequency;
         public float length { get { return m_Frequency == 0 ? 0 : (float)m_Samples / m_Frequency; } }
         public bool UnloadAudioData() { return true; }
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, m_Samples = lengthSamples, m_Channels = channels, m_Frequency = frequency };
+            return new AudioClip { name = name, m_Samples = lengthSamples, m_Frequency = frequency };
         }
     }
 
