@@ -650,14 +650,10 @@ namespace Velverix.AWS
                     request.FilePath = destinationPath;
                     request.Key = key;
 
-                    // Note! The handler OnDownloadFileProgress don't seem to get called, hence why using request Action<bool> instead
-                    // It's possible that File transfer is worked on and will get more complete in the future new versions of the AWS SDK. This is why the handlers OnUploadFileProgress and OnDownloadFileProgress are still present.
                     request.WriteObjectProgressEvent += OnDownloadFileProgress;
 
                     // Only failure is handled here. On success the entry stays in the dictionary
-                    // until OnDownloadFileProgress removes it. If that callback never fires, the
-                    // key stays listed in FileDownloadsInProgress and blocks a repeat download of
-                    // the same key.
+                    // until OnDownloadFileProgress reports it and removes it.
                     fileTransferUtility.Download(request, (success) =>
                     {
                         if (!success)
@@ -811,8 +807,7 @@ namespace Velverix.AWS
                     throw new Exception("Cannot upload stream with key:" + key + " . No valid event handler was found.");
                 }
 
-                // The handler is stored under the S3 key. OnUploadFileProgress finds it again
-                // through the request's Key once PercentDone reaches 100.
+                // The handler is stored under the S3 key until the upload's result reports it.
                 m_uploadHandlers.Add(key, onUploadHandler);
                 using (TransferUtility fileTransferUtility = new TransferUtility(m_client))
                 {
@@ -821,20 +816,17 @@ namespace Velverix.AWS
                     request.Key = key;
                     request.InputStream = stream;
                     request.CannedACL = cannedACL;
-                    // This subscription is the only path that reports a successful upload and
-                    // clears the key from m_uploadHandlers.
                     request.UploadProgressEvent += OnUploadFileProgress;
 
-                    // On success nothing happens here. Completion is reported only from
-                    // OnUploadFileProgress, which also removes the key from m_uploadHandlers.
+                    // The result, not the progress, reports the end: the last bytes are sent before
+                    // the server has accepted them. The handler is called before its entry is
+                    // removed, so it cannot start a new upload with the same key.
                     fileTransferUtility.Upload(request, (success) =>
                     {
-                        if (!success)
+                        if (m_uploadHandlers.ContainsKey(key))
                         {
-                            if (m_uploadHandlers.ContainsKey(key))
-                            {
-                                m_uploadHandlers.Remove(key);
-                            }
+                            m_uploadHandlers[key](success, key);
+                            m_uploadHandlers.Remove(key);
                         }
                     });
                 }
@@ -915,12 +907,10 @@ namespace Velverix.AWS
 
                     fileTransferUtility.Upload(request, (success) =>
                     {
-                        if (!success)
+                        if (m_uploadHandlers.ContainsKey(key))
                         {
-                            if (m_uploadHandlers.ContainsKey(key))
-                            {
-                                m_uploadHandlers.Remove(key);
-                            }
+                            m_uploadHandlers[key](success, key);
+                            m_uploadHandlers.Remove(key);
                         }
                     });
                 }
@@ -1201,54 +1191,27 @@ namespace Velverix.AWS
             }));
         }
 
-        // Note! This callback don't seem to get invoked at all. Not sure why.
-        // A lackluster feature in the current version of the Amazon AWS SDK.
         private void OnUploadFileProgress(object sender, UploadProgressArgs e)
         {
             TransferUtilityUploadRequest request = sender as TransferUtilityUploadRequest;
             Debug.Log("Upload progress: " + request.Key + " -> " + e.PercentDone);
-
-            // Only a progress of 100 percent completes the upload. Earlier events just log.
-            if (e.PercentDone >= 100)
-            {
-                if (request != null)
-                {
-                    if (m_uploadHandlers.ContainsKey(request.Key))
-                    {
-                        // The handler is called before its entry is removed. If it starts a new
-                        // upload with the same key, that upload is refused as already in progress.
-                        m_uploadHandlers[request.Key](true, request.Key);
-                        m_uploadHandlers.Remove(request.Key);
-                    }
-                    else
-                    {
-                        Debug.LogError("(Velverix)Amazon S3 - An upload was completed, but no valid event handler was found.");
-                    }
-                }
-                else
-                {
-                    Debug.LogError("(Velverix)Amazon S3 - An upload was completed, but no valid event handler was found.");
-                }
-            }
         }
 
-        // Note! This callback don't seem to get invoked at all. Not sure why.
-        // A lackluster feature in the current version of the Amazon AWS SDK.
         private void OnDownloadFileProgress(object sender, WriteObjectProgressArgs e)
         {
-            // Completion is taken from the progress value. The sender is expected to be the
-            // GetObjectResponse, whose Key matches the dictionary key.
+            // Completion is taken from the progress value. The SDK sends the download request,
+            // whose Key matches the dictionary key.
             if (e.PercentDone >= 100)
             {
-                GetObjectResponse response = sender as GetObjectResponse;
-                if (response != null)
+                TransferUtilityDownloadRequest request = sender as TransferUtilityDownloadRequest;
+                if (request != null)
                 {
-                    if (m_downloadFileHandlers.ContainsKey(response.Key))
+                    if (m_downloadFileHandlers.ContainsKey(request.Key))
                     {
                         // The handler is called before removal, so re-downloading the same key
                         // from inside the handler is refused.
-                        m_downloadFileHandlers[response.Key](true, response.Key);
-                        m_downloadFileHandlers.Remove(response.Key);
+                        m_downloadFileHandlers[request.Key](true, request.Key);
+                        m_downloadFileHandlers.Remove(request.Key);
                     }
                     else
                     {

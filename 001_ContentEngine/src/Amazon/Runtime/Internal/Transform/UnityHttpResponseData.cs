@@ -5,7 +5,7 @@ using System.Net;
 
 namespace Amazon.Runtime.Internal.Transform
 {
-    internal class UnityHttpResponseData : IWebResponseData
+    internal class UnityHttpResponseData : IWebResponseData, IHttpResponseBody
     {
         HTTP.Response m_response;
 
@@ -37,6 +37,13 @@ namespace Amazon.Runtime.Internal.Transform
                 m_responseHeaders.Add(pair.Key.ToLower(), value);
             }
         }
+
+        // The rest of the package's interface: the whole body is held, so the data is its own body.
+        long IWebResponseData.ContentLength { get { return m_response.Data.Length; } }
+        bool IWebResponseData.IsSuccessStatusCode { get { return (int)StatusCode >= 200 && (int)StatusCode < 300; } }
+        IHttpResponseBody IWebResponseData.ResponseBody { get { return this; } }
+        System.Threading.Tasks.Task<Stream> IHttpResponseBody.OpenResponseAsync() { return System.Threading.Tasks.Task.FromResult(OpenResponse()); }
+        void IDisposable.Dispose() { }
 
         public string ContentType
         {

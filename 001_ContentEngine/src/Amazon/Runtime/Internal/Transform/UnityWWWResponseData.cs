@@ -5,7 +5,7 @@ using System.IO;
 
 
 namespace Amazon.Runtime.Internal.Transform {
-    internal class UnityWWWResponseData : IWebResponseData
+    internal class UnityWWWResponseData : IWebResponseData, IHttpResponseBody
     {
         UnityEngine.WWW m_response;
         string[] m_headerNames;
@@ -25,6 +25,13 @@ namespace Amazon.Runtime.Internal.Transform {
                 this.m_responseHeaders.Add(pair.Key.ToLower(), pair.Value);
             }
         }
+
+        // The rest of the package's interface: the whole body is held, so the data is its own body.
+        long IWebResponseData.ContentLength { get { return m_response.bytes.Length; } }
+        bool IWebResponseData.IsSuccessStatusCode { get { return string.IsNullOrEmpty(m_response.error); } }
+        IHttpResponseBody IWebResponseData.ResponseBody { get { return this; } }
+        System.Threading.Tasks.Task<Stream> IHttpResponseBody.OpenResponseAsync() { return System.Threading.Tasks.Task.FromResult(OpenResponse()); }
+        void IDisposable.Dispose() { }
 
         public string ContentType
         {

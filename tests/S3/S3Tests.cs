@@ -1,0 +1,170 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using Amazon.S3;
+using Amazon.S3.Model;
+using UnityEngine;
+using Velverix.AWS;
+using Xunit;
+
+namespace Tests.S3
+{
+    [Collection("moto")]
+    public class S3Tests : S3TestBase
+    {
+        static readonly byte[] Data = Encoding.UTF8.GetBytes("hello s3");
+
+        void CreateBucket(AmazonS3Utility s3)
+        {
+            Assert.True(Await<bool>(done => s3.CreateBucket(Bucket, (ok, name) => done(ok && name == Bucket))));
+        }
+
+        bool Upload(AmazonS3Utility s3, string key, S3CannedACL acl)
+        {
+            return Await<bool>(done => s3.UploadBytes(Bucket, Data, key, acl, (ok, k) => done(ok && k == key)));
+        }
+
+        static bool IsPublic(S3AccessControlList acl)
+        {
+            return acl.Grants.Any(g => g.Grantee.URI == "http://acs.amazonaws.com/groups/global/AllUsers" && g.Permission == S3Permission.READ);
+        }
+
+        [Fact]
+        public void Utility_InitializesAndClosesButNotWhileATransferRuns()
+        {
+            AmazonS3Utility s3 = AmazonS3Wrapper.Service;
+            Assert.Equal(EAmazonS3State.Dormant, s3.CurrentState);
+            var refused = new List<string>();
+            s3.ListBuckets((ok, names) => refused.Add(ok + "/" + (names == null)));
+            s3.UploadBytes(Bucket, Data, "k", (ok, key) => refused.Add(ok + "/" + key));
+            Assert.Equal(new[] { "False/True", "False/k" }, refused);
+
+            Ready();
+            Assert.True(s3.IsInitialized);
+            CreateBucket(s3);
+            bool? uploaded = null;
+            s3.UploadBytes(Bucket, Data, "k", (ok, key) => uploaded = ok);
+            Assert.Contains("k", s3.FileUploadsInProgress);
+            s3.Close();
+            Assert.Equal(EAmazonS3State.ReadyToUse, s3.CurrentState);
+            Until(() => uploaded.HasValue);
+            Assert.True(uploaded);
+            s3.Close();
+            Assert.Equal(EAmazonS3State.Dormant, s3.CurrentState);
+            Assert.False(s3.IsInitialized);
+            Ready();
+        }
+
+        [Fact]
+        public void Buckets_AreListedCreatedAndDeletedWithTheirObjects()
+        {
+            AmazonS3Utility s3 = Ready();
+            CreateBucket(s3);
+            Assert.True(Upload(s3, "inside", S3CannedACL.Private));
+            List<string> names = null;
+            Await<bool>(done => s3.ListBuckets((ok, list) => { names = list; done(ok); }));
+            Assert.Contains(Bucket, names);
+
+            Assert.True(Await<bool>(done => s3.DeleteBucket(Bucket, (ok, name) => done(ok && name == Bucket))));
+            Await<bool>(done => s3.ListBuckets((ok, list) => { names = list; done(ok); }));
+            Assert.DoesNotContain(Bucket, names);
+        }
+
+        [Fact]
+        public void Objects_AreListedByPrefixAndDeleted()
+        {
+            AmazonS3Utility s3 = Ready();
+            CreateBucket(s3);
+            Assert.Empty(Keys(s3));
+            Upload(s3, "img/a.png", S3CannedACL.Private);
+            Upload(s3, "doc/b.pdf", S3CannedACL.Private);
+            Assert.Equal(new[] { "img/a.png" }, Keys(s3, "img/"));
+
+            Assert.True(Await<bool>(done => s3.DeleteFile(Bucket, "img/a.png", (ok, name) => done(ok && name == "img/a.png"))));
+            Assert.Equal(new[] { "doc/b.pdf" }, Keys(s3));
+        }
+
+        [Fact]
+        public void Upload_BytesStreamFileAndDirectoryWithTheChosenAcl()
+        {
+            AmazonS3Utility s3 = Ready();
+            CreateBucket(s3);
+            string file = Path.Combine(Dir, "f.txt"), folder = Path.Combine(Dir, "up");
+            File.WriteAllBytes(file, Data);
+            Directory.CreateDirectory(Path.Combine(folder, "sub"));
+            File.WriteAllText(Path.Combine(folder, "top.txt"), "top");
+            File.WriteAllText(Path.Combine(folder, "sub", "deep.txt"), "deep");
+
+            Assert.True(Upload(s3, "bytes", S3CannedACL.PublicRead));
+            Assert.True(Await<bool>(done => s3.UploadStream(Bucket, new MemoryStream(Data), "stream", (ok, k) => done(ok && k == "stream"))));
+            Assert.True(Await<bool>(done => s3.UploadFile(Bucket, file, "file", S3CannedACL.PublicRead, (ok, k) => done(ok && k == "file"))));
+            Assert.True(Await<bool>(done => s3.UploadDirectory(Bucket, "dir", folder, true, null, S3CannedACL.PublicRead, (ok, d) => done(ok && d == folder))));
+            Until(() => Keys(s3).Count == 5);
+            Assert.Equal(new[] { "bytes", "dir/sub/deep.txt", "dir/top.txt", "file", "stream" }, Keys(s3).OrderBy(k => k));
+
+            Assert.True(IsPublic(s3.Client.GetACLAsync(new GetACLRequest { BucketName = Bucket, Key = "file" }).Result.AccessControlList));
+            Assert.True(IsPublic(s3.Client.GetACLAsync(new GetACLRequest { BucketName = Bucket, Key = "dir/top.txt" }).Result.AccessControlList));
+            Assert.False(IsPublic(s3.Client.GetACLAsync(new GetACLRequest { BucketName = Bucket, Key = "stream" }).Result.AccessControlList));
+        }
+
+        [Fact]
+        public void Download_ToAStreamAFileAndADirectory()
+        {
+            AmazonS3Utility s3 = Ready();
+            CreateBucket(s3);
+            Upload(s3, "dir/a.txt", S3CannedACL.Private);
+            Upload(s3, "dir/sub/b.txt", S3CannedACL.Private);
+
+            Stream stream = null;
+            Await<string>(done => s3.DownloadStream(Bucket, "dir/a.txt", (key, s) => { stream = s; done(key); }));
+            Assert.Equal("hello s3", new StreamReader(stream).ReadToEnd());
+
+            string file = Path.Combine(Dir, "down", "a.txt");
+            Assert.True(Await<bool>(done => s3.DownloadFile(Bucket, "dir/a.txt", file, (ok, key) => done(ok && key == "dir/a.txt"))));
+            Until(() => File.Exists(file) && new System.IO.FileInfo(file).Length == Data.Length);
+            Assert.Empty(s3.FileDownloadsInProgress);
+
+            string folder = Path.Combine(Dir, "tree");
+            Assert.True(Await<bool>(done => s3.DownloadDirectory(Bucket, "dir", folder, true, (ok, d) => done(ok && d == "dir"))));
+            Until(() => File.Exists(Path.Combine(folder, "sub", "b.txt")));
+            Assert.Empty(s3.DirectoryDownloadsInProgress);
+            s3.Close();
+            Assert.Equal(EAmazonS3State.Dormant, s3.CurrentState);
+        }
+
+        [Fact]
+        public void Acl_IsSetAndRead()
+        {
+            AmazonS3Utility s3 = Ready();
+            CreateBucket(s3);
+            Upload(s3, "k", S3CannedACL.Private);
+            S3AccessControlList acl = null;
+            Func<bool> read = () => Await<bool>(done => s3.GetACL(Bucket, "k", (ok, key, list) => { acl = list; done(ok); })) && IsPublic(acl);
+            Assert.False(read());
+
+            Assert.True(Await<bool>(done => s3.SetACL(Bucket, "k", S3CannedACL.PublicRead, (ok, key) => done(ok && key == "k"))));
+            Assert.True(read());
+            acl.Grants.RemoveAll(g => g.Grantee.URI != null);
+            Assert.True(Await<bool>(done => s3.SetFileACL(Bucket, "k", acl, (ok, key) => done(ok))));
+            Assert.False(read());
+        }
+
+        [Fact]
+        public void Urls_PresignedOneFetchesTheObjectUnsignedOneIsBuiltFromBucketAndKey()
+        {
+            AmazonS3Utility s3 = Ready();
+            CreateBucket(s3);
+            Upload(s3, "page.html", S3CannedACL.Private);
+            string url = Await<string>(done => s3.GetPreSignedURL(Bucket, "page.html", 15, (ok, key, u) => done(ok && key == "page.html" ? u : null)));
+
+            Assert.Contains("/" + Bucket + "/page.html?", url);
+            // The local server has no TLS: the same signed URL over plain http.
+            var fetched = new HttpClient().GetByteArrayAsync(url.Replace("https://", "http://")).Result;
+            Assert.Equal(Data, fetched);
+            Assert.Equal("https://" + Bucket + ".s3.amazonaws.com/page.html", s3.GetUnsignedUrl(Bucket, "page.html"));
+        }
+    }
+}
