@@ -93,6 +93,13 @@ namespace Tests.S3
             return keys;
         }
 
+        protected static System.Collections.Generic.List<string> Buckets(AmazonS3Utility s3)
+        {
+            System.Collections.Generic.List<string> names = null;
+            Await<bool>(done => s3.ListBuckets((ok, list) => { names = list; done(ok); }));
+            return names;
+        }
+
         public void Dispose()
         {
             Host.Reset();

@@ -59,18 +59,28 @@ namespace Tests.S3
         }
 
         [Fact]
+        public void Failures_AreReportedToTheHandlersAndEndTheTransfer()
+        {
+            AmazonS3Utility s3 = Ready();
+            Assert.False(Await<bool>(done => s3.UploadBytes(Bucket, Data, "k", (ok, k) => done(ok))));
+            Assert.Empty(s3.FileUploadsInProgress);
+            Assert.False(Await<bool>(done => s3.DeleteBucket(Bucket, (ok, b) => done(ok))));
+            CreateBucket(s3);
+            Assert.Null(Await<Stream>(done => s3.DownloadStream(Bucket, "missing", (k, stream) => done(stream))));
+            s3.Close();
+            Assert.Equal(EAmazonS3State.Dormant, s3.CurrentState);
+        }
+
+        [Fact]
         public void Buckets_AreListedCreatedAndDeletedWithTheirObjects()
         {
             AmazonS3Utility s3 = Ready();
             CreateBucket(s3);
             Assert.True(Upload(s3, "inside", S3CannedACL.Private));
-            List<string> names = null;
-            Await<bool>(done => s3.ListBuckets((ok, list) => { names = list; done(ok); }));
-            Assert.Contains(Bucket, names);
+            Assert.Contains(Bucket, Buckets(s3));
 
             Assert.True(Await<bool>(done => s3.DeleteBucket(Bucket, (ok, name) => done(ok && name == Bucket))));
-            Await<bool>(done => s3.ListBuckets((ok, list) => { names = list; done(ok); }));
-            Assert.DoesNotContain(Bucket, names);
+            Assert.DoesNotContain(Bucket, Buckets(s3));
         }
 
         [Fact]
