@@ -3,7 +3,6 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ContentEngine.Core.Interfaces.ClientData;
 using ContentEngine.Core.References;
 using DG.Tweening;
 using Vuforia;

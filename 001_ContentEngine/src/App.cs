@@ -1,6 +1,5 @@
 using ContentEngine.App;
 using ContentEngine.Core.Interfaces;
-using ContentEngine.Core.Models;
 using ContentEngine.Core.Queries;
 using ContentEngine.Services.Navigation;
 using ContentEngine.Services.Sync;

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using System.Collections.Generic;
-using UnityEngine.Scripting;
 
 /// <summary>
 /// The AppConfigBase class is used as a JSON container to allow certain

@@ -2,7 +2,6 @@ using FullInspector;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using UnityEngine;
-using V3.Unity;
 
 /// <summary>
 /// We've written a custom scale mode solution from which we don't even use

@@ -1,5 +1,4 @@
 using ContentEngine.Core.Interfaces;
-using ContentEngine.Core.Utils;
 
    
   // Use this class for any additional methods and methods that

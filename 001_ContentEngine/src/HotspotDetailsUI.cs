@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using ContentEngine.Core.References;
 using ContentEngine.Unity;
-using ContentEngine.Unity.References;
 using System.Collections;
 using TMPro;
 using DG.Tweening;

@@ -10,7 +10,6 @@ using ContentEngine.Core.Assets;
 using PELVENIX.Async;
 using Client;
 using UnityEngine.UI;
-using ContentEngine.Core.Logging;
  
 /// <summary>
 /// Page controller for the idle screen. It binds the AR layers, then drives the scan overlay, the

@@ -8,7 +8,6 @@ using System.Linq;
 
 using ContentEngine.Services.Events;
 using ContentEngine.Services.Navigation;
-using ContentEngine.Services.Files;
 using PELVENIX.Async;
 
 /// <summary>

@@ -3,11 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Velverix;
 
 using Newtonsoft.Json;
 
-using ContentEngine.Services.Files;
 
 using FullInspector;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ContentEngine.Services.Entities.Events;
-using ContentEngine.Services.Entities.Models;
 using ContentEngine.Services.Navigation;
 using FullInspector;
 using UnityEngine;

@@ -1,12 +1,8 @@
-using Velverix.DataHandler;
 using UnityEngine;
 using UnityEngine.UI;
 using RenderHeads.Media.AVProVideo;
 using ContentEngine.App;
-using ContentEngine.Core.RestRequests;
 using ContentEngine.Core;
-using Proyecto26;
-using ContentEngine.UM;
 
 /// <summary>
 /// Holds references to an AVPro media player and its uGUI display, and adds no behaviour of its

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.Events;
 using RenderHeads.Media.AVProVideo;
-using RenderHeads.Media.AVProVideo.DemoScripts;
 using UnityEngine.UI;
 using ContentEngine.Core.Assets;
 using System.Collections;

@@ -244,6 +244,13 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Activator.CreateInstance(type, true); }
     }
 
+    // Instantiate calls OnBeforeSerialize on the original's components and OnAfterDeserialize on the copies.
+    public interface ISerializationCallbackReceiver
+    {
+        void OnBeforeSerialize();
+        void OnAfterDeserialize();
+    }
+
     // Instantiate: copies a GameObject tree with its components; serialized fields (public or [SerializeField],
     // as Unity serializes them) are copied, and references into the original tree are pointed into the copy.
     static class Cloner
@@ -261,7 +268,10 @@ namespace UnityEngine
                 return copy;
             }
             var root = CloneTree(srcRoot, map);
-            foreach (var kv in map.ToArray()) if (kv.Key is Component) CopyFields(kv.Key, kv.Value, map);
+            var comps = map.Where(kv => kv.Key is Component).ToArray();
+            foreach (var kv in comps) (kv.Key as ISerializationCallbackReceiver)?.OnBeforeSerialize();
+            foreach (var kv in comps) CopyFields(kv.Key, kv.Value, map);
+            foreach (var kv in comps) (kv.Value as ISerializationCallbackReceiver)?.OnAfterDeserialize();
             root.name = srcRoot.name + "(Clone)";
             if (root.activeInHierarchy) Host.ApplyActiveChanges(Host.ActiveStates(root).Select(s => (s.go, false)).ToList());
             return (Object)map[original];

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ContentEngine.Core.Attributes;
 using ContentEngine.Core.Interfaces;
 using ContentEngine.Core.References;
 using ContentEngine.Core.Assets;

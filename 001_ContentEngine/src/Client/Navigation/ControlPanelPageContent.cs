@@ -1,4 +1,3 @@
-using ContentEngine.Core.Models;
 using ContentEngine.Services.Navigation;
 
 namespace Client.Navigation

@@ -1,6 +1,5 @@
 using System;
 using ContentEngine.Core.Interfaces;
-using ContentEngine.Core.Models;
 using ContentEngine.Services;
 using ContentEngine.Services.Navigation;
 using Client.Navigation;

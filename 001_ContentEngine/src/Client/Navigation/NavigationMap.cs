@@ -2,10 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using ContentEngine.Core.Interfaces;
-using ContentEngine.Core.Navigation;
 using ContentEngine.Services.Navigation;
-using ContentEngine.Services.Utilities;
-using ContentEngine.Services.Navigation.Providers;
 using System;
 
 namespace Client.Navigation
