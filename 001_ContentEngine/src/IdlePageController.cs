@@ -275,7 +275,7 @@ public class IdlePageController : PageController
         App.DismissFlow(FlowLayers.Popups);
         GetUI<ARUI>().depthMaskCircleAnimation.currentAnimationState = DepthMaskCircleAnimation.AnimationState.Closed;
         GetUI<ARUI>().depthMaskCircleAnimation.Finish();
-        PageRequest request = new PageRequest("VideoPage");
+        PageRequest request = new PageRequest("VideoPage", null);
         App.Navigate(request);
     }
 

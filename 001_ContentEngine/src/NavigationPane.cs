@@ -95,7 +95,7 @@ public class NavigationPane : MonoBehaviour {
 		NavigationPage p = ((PageTreeViewItem)node.Item).page;
 		// Navigating is skipped when the node is already the current page of its layer, so
 		// selecting the current page does nothing.
-		if(!selectedItems.ContainsKey(p.Context.FlowLayer) || selectedItems[p.Context.FlowLayer] != p.Request.ToString()) {
+		if(!selectedItems.ContainsKey((FlowLayers)p.Context.FlowLayer) || selectedItems[(FlowLayers)p.Context.FlowLayer] != p.Request.ToString()) {
 			app.Navigate(p.Request);
 		}
 	}
@@ -148,12 +148,12 @@ public class NavigationPane : MonoBehaviour {
 		// A request already selected on any layer leaves the selection alone, but the button state
 		// still refreshes.
 		if(!selectedItems.Values.Contains(ps)) {
-			if(selectedItems.ContainsKey(p.Context.FlowLayer)) {
-				string old = selectedItems[p.Context.FlowLayer];
+			if(selectedItems.ContainsKey((FlowLayers)p.Context.FlowLayer)) {
+				string old = selectedItems[(FlowLayers)p.Context.FlowLayer];
 				TreeNode<TreeViewItem> n = pagesToNodes[old];
 				treeView.Deselect(GetIndexForItem(n.Item));
 			}
-			selectedItems[p.Context.FlowLayer] = ps;
+			selectedItems[(FlowLayers)p.Context.FlowLayer] = ps;
 			treeView.Select(GetIndexForItem(pagesToNodes[ps].Item));
 		}
 		RefreshButtonState();

@@ -187,7 +187,7 @@ public abstract class V3App : BaseBehavior
 			foreach (var pageKV in activePageControllers)
 			{
 				pageKV.Value.Page = Map.Get(pageKV.Value.Page.Request);
-				Shell.ThreadScheduler.ScheduleCoroutine(pageKV.Value.DataBind());
+				Shell.ThreadScheduler.ScheduleCoroutine(pageKV.Value.DataBind(true));
 			}
 		}
 		else

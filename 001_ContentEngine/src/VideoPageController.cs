@@ -67,7 +67,7 @@ public class VideoPageController : PageController
 
     public void HandleVideoUIButtonClick()
     {
-        PageRequest request = new PageRequest("IdlePage");
+        PageRequest request = new PageRequest("IdlePage", null);
         App.Navigate(request);
     }
 

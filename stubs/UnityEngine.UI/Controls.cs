@@ -67,6 +67,17 @@ namespace UnityEngine.UI
         public RectTransform content { get { return m_Content; } set { m_Content = value; } }
         public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
         public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
+        // 0 puts the content's left edge at the view's left edge, 1 its right edge at the view's right edge.
+        public float horizontalNormalizedPosition
+        {
+            set
+            {
+                if (m_Content == null) return;
+                var view = ((RectTransform)transform).rect;
+                float contentMin = m_Content.localPosition.x + m_Content.rect.xMin, hidden = Math.Max(m_Content.rect.width - view.width, 0);
+                m_Content.anchoredPosition += new Vector2(view.xMin - value * hidden - contentMin, 0);
+            }
+        }
 
         bool PointerInView(PointerEventData eventData, out Vector2 local)
         {

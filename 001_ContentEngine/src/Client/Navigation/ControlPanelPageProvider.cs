@@ -39,7 +39,7 @@ namespace Client.Navigation
 				Request = new PageRequest(ID, a),
 				Name = "Control Panel",
 				Content = new ControlPanelPageContent(),
-				Context = new PageContext(FlowLayers.Modals)
+				Context = new PageContext((int)FlowLayers.Modals, null)
 			};
 		}
 	}
