@@ -126,6 +126,7 @@ namespace UnityEngine
                 foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
                     if (req != null && GetComponent(req) == null) AddComponent(req);
             var c = (Component)Activator.CreateInstance(type, true);
+            Cloner.NewCollections(c);
             Attach(c);
             if (c is MonoBehaviour mb && activeInHierarchy) Host.Activate(mb);
             return c;
@@ -299,6 +300,18 @@ namespace UnityEngine
                 go.transform.m_Children.Add(cc.transform);
             }
             return go;
+        }
+
+        // Unity leaves no serialized list or array of a new component null: it makes an empty one.
+        internal static void NewCollections(object c)
+        {
+            for (var t = c.GetType(); t != null && t != typeof(object); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsNotSerialized || f.IsInitOnly || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) || f.GetValue(c) != null) continue;
+                    if (f.FieldType.IsArray) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                    else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(f.FieldType));
+                }
         }
 
         static void CopyFields(object src, object dst, Dictionary<object, object> map)

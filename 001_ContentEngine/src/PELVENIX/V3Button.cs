@@ -26,10 +26,11 @@ namespace PELVENIX
 
         public void MultiplyButtonColor(Color multiplier, bool immediate = false)
         {
-            Graphic graphic = targetGraphic;
+            Graphic graphic = image;
             if (graphic == null) return;
             if (baseColor == null) baseColor = graphic.color;
-            Color to = baseColor.Value * multiplier;
+            Color b = baseColor.Value;
+            Color to = new Color(b.r * multiplier.r, b.g * multiplier.g, b.b * multiplier.b, b.a * multiplier.a);
             if (tweener_tint != null) tweener_tint.Kill();
             if (immediate) graphic.color = to;
             else tweener_tint = DOTween.To(() => graphic.color, c => graphic.color = c, to, 0.1f);
