@@ -34,6 +34,8 @@ namespace Tests.App
             Assert.Equal(FlowLayers.Content, (FlowLayers)video.Context.FlowLayer);
             Assert.Equal("IdlePage?", video.Context.UpstreamPages.ToString());
             Assert.Equal(new[] { "Floor Video" }, video.GetSiblingPages(map).Select(p => p.Name));
+            Assert.Equal(typeof(HotspotPageController), page.Content.GetPageControllerType());
+            Assert.Equal(typeof(VideoPageController), video.Content.GetPageControllerType());
         }
 
         [Fact]

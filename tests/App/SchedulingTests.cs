@@ -14,7 +14,7 @@ namespace Tests.App
         {
             var prefab = new GameObject("IdleUI", typeof(RectTransform));
             Host.AddResource("App/IdleUI", prefab);
-            prefab.AddComponent<IdleUI>();
+            prefab.AddComponent<IdleUI>().RendererName = "Canvas";
             var pool = new GameObject("UIPool").AddComponent<UIPool>();
             Drain(pool.Init("App", new Dictionary<string, int> { { "IdleUI", 1 } }));
             var preloaded = pool.pool["IdleUI"][0];
@@ -26,6 +26,7 @@ namespace Tests.App
             Assert.True(fresh);
             Assert.False(second.gameObject.activeSelf);
             Assert.NotSame(preloaded, second.gameObject);
+            Assert.Equal("Canvas", second.RendererName);
 
             second.gameObject.SetActive(true);
             pool.Put("IdleUI", second);
