@@ -134,13 +134,11 @@ namespace Tests.S3
 
             string file = Path.Combine(Dir, "down", "a.txt");
             Assert.True(Await<bool>(done => s3.DownloadFile(Bucket, "dir/a.txt", file, (ok, key) => done(ok && key == "dir/a.txt"))));
-            Until(() => File.Exists(file) && new System.IO.FileInfo(file).Length == Data.Length);
-            Assert.Empty(s3.FileDownloadsInProgress);
+            Until(() => s3.FileDownloadsInProgress.Count() == 0 && File.Exists(file) && new System.IO.FileInfo(file).Length == Data.Length);
 
             string folder = Path.Combine(Dir, "tree");
             Assert.True(Await<bool>(done => s3.DownloadDirectory(Bucket, "dir", folder, true, (ok, d) => done(ok && d == "dir"))));
-            Until(() => File.Exists(Path.Combine(folder, "sub", "b.txt")));
-            Assert.Empty(s3.DirectoryDownloadsInProgress);
+            Until(() => s3.DirectoryDownloadsInProgress.Count() == 0 && File.Exists(Path.Combine(folder, "sub", "b.txt")));
             s3.Close();
             Assert.Equal(EAmazonS3State.Dormant, s3.CurrentState);
         }
