@@ -262,17 +262,20 @@ namespace ContentEngine.Services.Sync
         private void StartWorkers()
         {
             // Clearing the list makes running workers leave their loop at the next check; they are
-            // never joined or aborted.
-            StopWorkers();
-
-            while (_workerThreads.Count < maxWorkers)
+            // never joined or aborted. The list is filled under the lock, so a first worker that
+            // finishes the sync at once cannot clear it halfway and leave the rest running.
+            lock (this)
             {
-                var thr = new Thread(DoWork);
-                thr.Name = "FileSyncer worker " + (_workerThreads.Count + 1);
-                _workerThreads.Add(thr);
-                thr.Start();
-            }
+                StopWorkers();
 
+                while (_workerThreads.Count < maxWorkers)
+                {
+                    var thr = new Thread(DoWork);
+                    thr.Name = "FileSyncer worker " + (_workerThreads.Count + 1);
+                    _workerThreads.Add(thr);
+                    thr.Start();
+                }
+            }
         }
 
         private void StopWorkers()
