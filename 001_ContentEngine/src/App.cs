@@ -82,6 +82,8 @@ public class App : V3App
 			// Singletons are assigned before the cache and syncer are built, because
 			// FileInfoHandler reads CE.Data.
 			CE.Files = fileSystemCache;
+			// imported assets (AssetExtensions) are uploaded with the app's S3 settings
+			ContentEngine.Unity.S3Uploader.Init(config.S3Bucket, config.S3AccessKey, config.S3SecretKey);
 
 			// setup the static "active cache"
 			ContentEngine.Core.Queries.QueryBase<ContentEngine.Core.Interfaces.IPoco>.ActiveCache = new StandardCache(repo, fileStore);
