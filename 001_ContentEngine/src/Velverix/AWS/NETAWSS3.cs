@@ -924,9 +924,9 @@ namespace Velverix.AWS
 
                 if (onUploadHandler != null)
                 {
-                    // On failure this handler receives the local file path, while the success path
-                    // in OnUploadFileProgress passes the S3 key. Callers matching on the second
-                    // argument must allow for both.
+                    // On this failure the handler receives the local file path, while the upload's
+                    // result passes the S3 key. Callers matching on the second argument must allow
+                    // for both.
                     onUploadHandler(false, filePath);
                 }
 
