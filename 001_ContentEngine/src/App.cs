@@ -71,7 +71,7 @@ public class App : V3App
 					DirectoryPath = Path.Combine(streamingAssets, "assets/"),
 					ListenForEvents = false,
 					ReadOnly = true,
-					ManualPaths = Shell.Instance.StreamingAssetsManifest
+					ManualPaths = Array.ConvertAll(Shell.Instance.StreamingAssetsManifest, p => Application.streamingAssetsPath + p)
 				}
 			);
 

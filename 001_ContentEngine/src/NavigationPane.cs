@@ -145,9 +145,9 @@ public class NavigationPane : MonoBehaviour {
 	void HandleShellDidNavigate(NavigationPage p)
 	{
 		string ps = p.Request.ToString();
-		// A request already selected on any layer leaves the selection alone, but the button state
-		// still refreshes.
-		if(!selectedItems.Values.Contains(ps)) {
+		// A request already selected on any layer, or one the tree does not list (a hotspot page),
+		// leaves the selection alone, but the button state still refreshes.
+		if(!selectedItems.Values.Contains(ps) && pagesToNodes.ContainsKey(ps)) {
 			if(selectedItems.ContainsKey((FlowLayers)p.Context.FlowLayer)) {
 				string old = selectedItems[(FlowLayers)p.Context.FlowLayer];
 				TreeNode<TreeViewItem> n = pagesToNodes[old];

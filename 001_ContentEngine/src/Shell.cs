@@ -62,6 +62,7 @@ public class Shell : BaseBehavior {
 					_defaultAppConfig = (AppConfigBase)JsonConvert.DeserializeObject(UnifiedIO.File.ReadText(path), configType);
 				} else { //create config from prefab
 					_defaultAppConfig = (AppConfigBase)System.Activator.CreateInstance(configType);
+					if(!UnifiedIO.Directory.Exists("config")) UnifiedIO.Directory.Create("config");
 					UnifiedIO.File.WriteText(path, JsonConvert.SerializeObject(_defaultAppConfig));
 				}
 			}

@@ -70,6 +70,8 @@ namespace UnityEngine
         public void SetParent(Transform parent, bool worldPositionStays)
         {
             if (ReferenceEquals(parent, m_Parent)) return;
+            for (var p = parent; p is not null; p = p.m_Parent)
+                if (ReferenceEquals(p, this)) { Debug.LogError("Cannot make " + name + " a child of itself"); return; }
             Vector3 pos = position, scale = lossyScale;
             Quaternion rot = rotation;
             var before = Host.ActiveStates(gameObject);
