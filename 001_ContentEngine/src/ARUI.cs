@@ -223,9 +223,9 @@ public class ARUI : UI
 	{
 		Debug.Log(np);
 
-		// The click panel delivers a point that is cast as screen space through the mimic camera,
-		// so hits line up with the 3D markers.
-		Ray ray = vuforiaMimicCamera.ScreenPointToRay(np);
+		// The click panel delivers a 0..1 point; back in screen pixels it is cast through the mimic
+		// camera, so hits line up with the 3D markers.
+		Ray ray = vuforiaMimicCamera.ScreenPointToRay(new Vector2(np.x * Screen.width, np.y * Screen.height));
 		RaycastHit[] hits;
 		hits = Physics.RaycastAll(ray, 10000);
 		foreach(RaycastHit hit in hits)

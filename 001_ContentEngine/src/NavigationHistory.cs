@@ -174,7 +174,7 @@ public class NavigationHistory {
 		return result;
 	}
 
-	FlowLayers GetLayerWithNewestBackItem() {
+	public FlowLayers GetLayerWithNewestBackItem() {
 		var layerType = FlowLayers.Content;
 		var newest = DateTime.MinValue;
 		foreach(var kv in stacks) {
@@ -241,7 +241,7 @@ public class NavigationHistory {
 		return this.NavigateForward(newestLayer);
 	}
 
-	FlowLayers GetLayerWithOldestForwardItem() {
+	public FlowLayers GetLayerWithOldestForwardItem() {
 		var layerType = FlowLayers.Content;
 		// Starts at the current time, so any recorded forward item is older and gets picked.
 		var newest = DateTime.Now;

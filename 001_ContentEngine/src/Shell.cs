@@ -166,6 +166,8 @@ public class Shell : BaseBehavior {
 
 	void EndApp(V3App app) {
 		app.End();
+		// The app's canvases were moved into its container at init, so they are destroyed with it.
+		if(app.Renderers != null) foreach(Behaviour r in app.Renderers.Values) DestroyImmediate(r.gameObject);
 		DestroyImmediate(app.gameObject);
 	}
 

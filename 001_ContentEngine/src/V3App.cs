@@ -271,10 +271,13 @@ public abstract class V3App : BaseBehavior
 	{
 		if (history.CanGoBack(layer))
 		{
+			// A null page is a dismissed layer, which is dismissed again on its own layer.
+			if (layer == FlowLayers.Any)
+				layer = history.GetLayerWithNewestBackItem();
 			var current = history.NavigateBack(layer, skipPageTypes);
 			if (current != null)
 			{
-				NavigateInternal((FlowLayers)current.page.Context.FlowLayer, current.page, NavigationAction.Back, current.state);
+				NavigateInternal(current.page != null ? (FlowLayers)current.page.Context.FlowLayer : layer, current.page, NavigationAction.Back, current.state);
 			}
 		}
 	}
@@ -330,8 +333,10 @@ public abstract class V3App : BaseBehavior
 	{
 		if (history.CanGoForward(layer))
 		{
+			if (layer == FlowLayers.Any)
+				layer = history.GetLayerWithOldestForwardItem();
 			var current = history.NavigateForward(layer);
-			NavigateInternal((FlowLayers)current.page.Context.FlowLayer, current.page, NavigationAction.Forward, current.state);
+			NavigateInternal(current.page != null ? (FlowLayers)current.page.Context.FlowLayer : layer, current.page, NavigationAction.Forward, current.state);
 		}
 	}
 	#endregion
@@ -639,7 +644,7 @@ public abstract class V3App : BaseBehavior
 
 			newPC.Begin();
 		}
-		else
+		else if (action == NavigationAction.New)
 		{
 			// Closing a layer records a null page in history, so going back can reopen the
 			// dismissed page.

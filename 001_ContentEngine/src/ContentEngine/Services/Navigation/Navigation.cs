@@ -174,7 +174,8 @@ namespace ContentEngine.Services.Navigation
 
         public NavigationPage Get(PageRequest request)
         {
-            IPageProvider p = GetProvider(request.PageType);
+            // No request (a page with no upstream page) gives no page.
+            IPageProvider p = request != null ? GetProvider(request.PageType) : null;
             if (p != null && p.ValidateArgs(request.Args))
             {
                 return p.GetPage(request.Args);
