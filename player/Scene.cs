@@ -121,16 +121,13 @@ namespace Player
 
             var ui = UI<ARUI>();
             ui.prefab3D = marker;
-            var clickPanel = Stretch(Add<Image>(ui, "ClickPanel"));
-            clickPanel.color = new Color(1, 1, 1, 0);
-            ui.clickPanel = clickPanel.gameObject.AddComponent<SimpleNormalizedScreenPositionClick>();
+            ui.clickPanel = Stretch(Add<Image>(ui, "ClickPanel")).gameObject.AddComponent<SimpleNormalizedScreenPositionClick>();
             ui.depthMaskCircleAnimation = Add<DepthMaskCircleAnimation>(ui, "DepthMask");
             ui.depthMaskCircleAnimation.transform.localScale = Vector3.zero;
             ui.target = Child(ui.transform, "Target", false).transform;
             ui.hotspotsRoot3D = Child(ui.target, "Hotspots", false).transform;
             ui.vuforiaMimicCamera = Child(ui.transform, "MimicCamera", false).AddComponent<Camera>();
             ui.proxyCameraDefaultPosition = Child(ui.transform, "ProxyCameraDefault", false).transform;
-            ui.proxyCameraDefaultPosition.localPosition = new Vector3(0, 0, -2);
         }
 
         // The chrome: one hotspot button per row (bound by index), their animation, the logo and the caption.
@@ -142,7 +139,6 @@ namespace Player
             {
                 var button = Add<SimpleButton>(ui.buttonsRoot, "HotspotButton" + i);
                 button.image = button.gameObject.AddComponent<Image>();
-                button.image.rectTransform.anchoredPosition = new Vector2(-800, 300 - 120 * i);
                 button.text = Add<TextMeshProUGUI>(button, "Title");
             }
             Add<ButtonsAnimation>(ui, "ButtonsAnimation").buttonsRoot = ui.buttonsRoot.gameObject;
@@ -156,7 +152,6 @@ namespace Player
         {
             var ui = UI<VideoLaunchUI>();
             ui.button = NewButton(ui, "PlayVideo");
-            ui.button.image.rectTransform.anchoredPosition = new Vector2(0, -400);
             UnityEventTools.AddPersistentListener(ui.button.onClick, ui.HandleButtonClick);
         }
 

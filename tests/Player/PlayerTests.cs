@@ -1,9 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using ContentEngine.App;
 using ContentEngine.Core.Assets;
 using ContentEngine.Core.Interfaces;
+using ContentEngine.Services.Events;
 using ContentEngine.Services.Navigation;
 using ContentEngine.Unity;
 using Player;
@@ -131,7 +133,8 @@ namespace Tests.Player
         public void ControlPanel_ChosenInTheNavigationPaneShowsTheAppAndItsSyncOnModals_TabsEscapeAndQuitWork()
         {
             Boot();
-            Assert.Equal(new[] { "Control Panel", "Floor Video", "Idle" }, Active<TreeView>().DataSource.Select(n => n.Node.Item.Name).Distinct().OrderBy(n => n));
+            // The root pages, and the video again below the idle page (asked for with empty arguments, another request).
+            Assert.Equal(new[] { "Control Panel", "Floor Video", "Floor Video", "Idle" }, Active<TreeView>().DataSource.Select(n => n.Node.Item.Name).OrderBy(n => n));
             var syncer = new Syncer();
             ((StandardRepo)CE.Data).Syncer = syncer;
             AppLocalData.Get().LastSyncTime = DateTime.Now.AddHours(-3);
@@ -225,7 +228,7 @@ namespace Tests.Player
         }
 
         [Fact]
-        public void EditorSync_BringsFileInfosRemoteFilesIntoThePersistentAssetCacheAndRecordsTheSyncTime()
+        public void EditorSync_BringsFileInfosRemoteFilesIntoThePersistentAssetCacheRecordsTheSyncTimeAndEndsWithTheApp()
         {
             var remote = Path.Combine(Root, "remote.png");
             File.WriteAllBytes(remote, new byte[] { 1, 2, 3 });
@@ -242,6 +245,13 @@ namespace Tests.Player
             Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(cached));
             Assert.Equal(cached, CE.Files.Get(info.UID).Value.path);
             Assert.NotNull(AppLocalData.Get().LastSyncTime);
+
+            // Once the app has ended, a FileInfo added to the content engine is synced by nothing.
+            Host.Quit();
+            info.UID = Guid.NewGuid();
+            CE.Events.Publish(new IPoco[] { info }, DataEvents.EventTypes.PocoAdded);
+            Thread.Sleep(500);
+            Assert.False(File.Exists(Path.Combine(Data, "contentengine/assets/png", info.UID + "__" + info.Revision + ".png")));
         }
 
         [Fact]

@@ -127,6 +127,8 @@ namespace ContentEngine.Services.Sync
 
         public void CancelSync()
         {
+            // A cancelled continuous sync is not resumed by later remote changes.
+            _syncParams = null;
             if (IsSyncActive)
             {
                 FinishSync();
