@@ -52,7 +52,8 @@ namespace Tests.ContentEngine
             Assert.Equal(new[] { "Changed", "Removed" }, events.Distinct());
         }
 
-        static HttpListener Serve(byte[] body, out string url)
+        // Serves body at url; with a gate, each answer waits until the gate is set.
+        internal static HttpListener Serve(byte[] body, out string url, ManualResetEventSlim gate = null)
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -68,6 +69,7 @@ namespace Tests.ContentEngine
                     while (true)
                     {
                         var c = await http.GetContextAsync();
+                        gate?.Wait();
                         c.Response.OutputStream.Write(body, 0, body.Length);
                         c.Response.Close();
                     }

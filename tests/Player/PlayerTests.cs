@@ -230,15 +230,17 @@ namespace Tests.Player
         [Fact]
         public void EditorSync_BringsFileInfosRemoteFilesIntoThePersistentAssetCacheRecordsTheSyncTimeAndEndsWithTheApp()
         {
-            var remote = Path.Combine(Root, "remote.png");
-            File.WriteAllBytes(remote, new byte[] { 1, 2, 3 });
-            var info = new FileInfo { UID = Guid.NewGuid(), Revision = Guid.NewGuid(), Extension = ".png", Bytes = 3, RemoteURL = remote };
+            // The download waits until the app has booted, as a real one would outlast the boot.
+            var booted = new ManualResetEventSlim();
+            using var http = Tests.ContentEngine.FileTests.Serve(new byte[] { 1, 2, 3 }, out var remote, booted);
+            var info = new FileInfo { UID = Guid.NewGuid(), Revision = Guid.NewGuid(), Extension = ".png", Bytes = 3, RemoteURL = remote + "remote.png" };
             var store = new FileSystemJSONStore(Path.Combine(Streaming, "contentengine"));
             store.Open();
             store.Save(new IPoco[] { info });
             File.AppendAllText(Path.Combine(Streaming, "manifest.txt"), "/contentengine/" + info.UID.ToString().Substring(0, 1) + "/" + info.UID + ".json\n");
 
             Boot(editor: true, idle: false);
+            booted.Set();
             var cached = Path.Combine(Data, "contentengine/assets/png", info.UID + "__" + info.Revision + ".png");
             Until(() => File.Exists(cached));
             Commands.Wait(0.3);
