@@ -62,22 +62,21 @@ public class UnityFileHandler : FileSystemJSONStore.IFileHandler
     /// </summary>
     public Stream GetWriteStream(string path)
     {
-        var pathToSaveTo = Path.Combine(this.rootPath, path);
-
-        var dirName = Path.GetDirectoryName(pathToSaveTo);
-
-        if (!UnifiedIO.Directory.Exists(dirName))
-        {
-            UnifiedIO.Directory.Create(dirName);
-        }
-
-        return UnifiedIO.File.GetWriteStream(pathToSaveTo);
+        return UnifiedIO.File.GetWriteStream(PrepareSavePath(path));
     }
 
     /// <summary>
     /// Missing parent directories are created before the text is written.
     /// </summary>
     public void Put(string path, string text)
+    {
+        UnifiedIO.File.WriteText(PrepareSavePath(path), text);
+    }
+
+    /// <summary>
+    /// Resolves the path under rootPath and creates its missing parent directories.
+    /// </summary>
+    private string PrepareSavePath(string path)
     {
         var pathToSaveTo = Path.Combine(this.rootPath, path);
 
@@ -88,7 +87,7 @@ public class UnityFileHandler : FileSystemJSONStore.IFileHandler
             UnifiedIO.Directory.Create(dirName);
         }
 
-        UnifiedIO.File.WriteText(pathToSaveTo, text);
+        return pathToSaveTo;
     }
 
     public void Delete(string path)
