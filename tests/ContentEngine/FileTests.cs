@@ -118,7 +118,7 @@ namespace Tests.ContentEngine
         }
 
         [Fact]
-        public void FileSync_KeepsCurrentFilesDropsOrphansAndRejectsShortDownloads()
+        public void FileSync_KeepsCurrentFilesDropsOrphansRejectsShortDownloadsAndSkipsFilesWithNoURL()
         {
             using var e = new TestEngine();
             using var http = Serve(new byte[] { 1, 2 }, out var url);
@@ -127,6 +127,7 @@ namespace Tests.ContentEngine
             var orphan = Guid.NewGuid();
             e.Files.PutBytes(new byte[] { 8 }, ".png", orphan, Guid.NewGuid(), null);
             var wrongSize = AddFileInfo(e, url + "big.png", 5);
+            var notUploaded = AddFileInfo(e, null, 3);
             e.AttachSyncer();
 
             SyncAndWait(e, new ConcurrentQueue<float>());
@@ -134,6 +135,7 @@ namespace Tests.ContentEngine
             Assert.Equal(new byte[] { 7 }, e.Files.GetBytes(current.UID));
             Assert.Null(e.Files.Get(orphan));
             Assert.Null(e.Files.Get(wrongSize.UID));
+            Assert.Null(e.Files.Get(notUploaded.UID));
         }
     }
 }

@@ -191,8 +191,9 @@ namespace ContentEngine.Services.Sync
             var remoteRecords = remoteHandler.GetAll().ToDictionary(r => r.fileID, r => r);
             var localRecords = localHandler.GetAll().ToDictionary(r => r.fileID, r => r);
 
-            // Keyed by fileID, so duplicate IDs from either handler make ToDictionary throw.
-            var downloadFiles = remoteRecords.Where(kvp => (!localRecords.ContainsKey(kvp.Key) || localRecords[kvp.Key].revID != kvp.Value.revID)).Select(kvp => kvp.Value).ToArray();
+            // Keyed by fileID, so duplicate IDs from either handler make ToDictionary throw. As in
+            // QueueIfOutOfDateLocally, records with a null path are never queued.
+            var downloadFiles = remoteRecords.Where(kvp => kvp.Value.path != null && (!localRecords.ContainsKey(kvp.Key) || localRecords[kvp.Key].revID != kvp.Value.revID)).Select(kvp => kvp.Value).ToArray();
             var cleanupFiles = localRecords.Where(kvp => !remoteRecords.ContainsKey(kvp.Key)).Select(kvp => kvp.Value).ToArray();
 
             for (int i = 0; i < downloadFiles.Length; ++i)
