@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
+using System.Threading;
 using Amazon.S3;
 using Amazon.S3.Model;
 using UnityEngine;
@@ -121,26 +122,47 @@ namespace Tests.S3
         }
 
         [Fact]
-        public void Download_ToAStreamAFileAndADirectory()
+        public void Download_ToAStream()
         {
             AmazonS3Utility s3 = Ready();
             CreateBucket(s3);
             Upload(s3, "dir/a.txt", S3CannedACL.Private);
-            Upload(s3, "dir/sub/b.txt", S3CannedACL.Private);
 
             Stream stream = null;
             Await<string>(done => s3.DownloadStream(Bucket, "dir/a.txt", (key, s) => { stream = s; done(key); }));
             Assert.Equal("hello s3", new StreamReader(stream).ReadToEnd());
+        }
 
-            string file = Path.Combine(Dir, "down", "a.txt");
-            Assert.True(Await<bool>(done => s3.DownloadFile(Bucket, "dir/a.txt", file, (ok, key) => done(ok && key == "dir/a.txt"))));
-            Until(() => s3.FileDownloadsInProgress.Count() == 0 && File.Exists(file) && new System.IO.FileInfo(file).Length == Data.Length);
+        static long Size(string path)
+        {
+            return File.Exists(path) ? new System.IO.FileInfo(path).Length : -1;
+        }
 
-            string folder = Path.Combine(Dir, "tree");
-            Assert.True(Await<bool>(done => s3.DownloadDirectory(Bucket, "dir", folder, true, (ok, d) => done(ok && d == "dir"))));
-            Until(() => s3.DirectoryDownloadsInProgress.Count() == 0 && File.Exists(Path.Combine(folder, "sub", "b.txt")));
-            s3.Close();
-            Assert.Equal(EAmazonS3State.Dormant, s3.CurrentState);
+        [Fact]
+        public void Transfers_CallTheirHandlerOnTheMainThreadOnceEveryFileIsWhole()
+        {
+            AmazonS3Utility s3 = Ready();
+            CreateBucket(s3);
+            int main = Thread.CurrentThread.ManagedThreadId;
+            int[] sizes = { 83, 70000, 300000 };
+            string up = Path.Combine(Dir, "up"), down = Path.Combine(Dir, "down"), tree = Path.Combine(Dir, "tree");
+            Directory.CreateDirectory(up);
+            foreach (int size in sizes)
+            {
+                File.WriteAllBytes(Path.Combine(up, size + ".bin"), new byte[size]);
+            }
+            Func<bool> onMain = () => Thread.CurrentThread.ManagedThreadId == main;
+            Func<bool> onServer = () => s3.Client.ListObjectsV2Async(new ListObjectsV2Request { BucketName = Bucket }).Result.S3Objects.Sum(o => o.Size) == sizes.Sum();
+
+            Assert.True(Await<bool>(done => s3.UploadDirectory(Bucket, "dir", up, false, null, (ok, d) => done(ok && onMain() && onServer()))));
+            foreach (int size in sizes)
+            {
+                string file = Path.Combine(down, size + ".bin");
+                Assert.True(Await<bool>(done => s3.DownloadFile(Bucket, "dir/" + size + ".bin", file, (ok, key) => done(ok && onMain() && Size(file) == size))));
+            }
+            Assert.True(Await<bool>(done => s3.DownloadDirectory(Bucket, "dir", tree, true, (ok, d) => done(ok && onMain() && sizes.All(size => Size(Path.Combine(tree, size + ".bin")) == size)))));
+            Assert.False(Await<bool>(done => s3.DownloadFile(Bucket, "missing", Path.Combine(Dir, "missing"), (ok, key) => done(ok))));
+            Assert.Empty(s3.FileDownloadsInProgress);
         }
 
         [Fact]

@@ -637,10 +637,7 @@ namespace Velverix.AWS
                     throw new Exception("Cannot download file with key:" + key + " . No valid event handler was found.");
                 }
 
-                // The caller's handler is kept under the key, and only the progress callback ever
-                // calls it with true. On a false result from the SDK, the entry is dropped without
-                // calling the handler. The caller then only hears about failures that surface as
-                // exceptions here.
+                // The caller's handler is kept under the key until the download's result reports it.
                 m_downloadFileHandlers.Add(key, onDownloadFileEventHandler);
 
                 using (TransferUtility fileTransferUtility = new TransferUtility(m_client))
@@ -652,16 +649,14 @@ namespace Velverix.AWS
 
                     request.WriteObjectProgressEvent += OnDownloadFileProgress;
 
-                    // Only failure is handled here. On success the entry stays in the dictionary
-                    // until OnDownloadFileProgress reports it and removes it.
+                    // The result, not the progress, reports the end: the last bytes are read before
+                    // the file is complete. The handler is called before its entry is removed.
                     fileTransferUtility.Download(request, (success) =>
                     {
-                        if (!success)
+                        if (m_downloadFileHandlers.ContainsKey(key))
                         {
-                            if (m_downloadFileHandlers.ContainsKey(key))
-                            {
-                                m_downloadFileHandlers.Remove(key);
-                            }
+                            m_downloadFileHandlers[key](success, key);
+                            m_downloadFileHandlers.Remove(key);
                         }
                     });
                 }
@@ -729,17 +724,13 @@ namespace Velverix.AWS
                     // It's possible that Download directory is worked on and will get more complete in the future new versions of the AWS SDK. This is why the handlers OnUploadDirectoryProgress and OnDownloadDirectoryProgress are still present.
                     request.DownloadedDirectoryProgressEvent += OnDownloadDirectoryProgress;
 
-                    // As with file downloads, success leaves the entry in place for
-                    // OnDownloadDirectoryProgress to clear and report. Only a false result removes
-                    // it here, and the handler is not called on that path.
+                    // As with file downloads, the result reports the end, before the entry is removed.
                     fileTransferUtility.DownloadDirectory(request, (success) =>
                     {
-                        if (!success)
+                        if (m_downloadDirectoryHandlers.ContainsKey(s3DirectoryPath))
                         {
-                            if (m_downloadDirectoryHandlers.ContainsKey(s3DirectoryPath))
-                            {
-                                m_downloadDirectoryHandlers.Remove(s3DirectoryPath);
-                            }
+                            m_downloadDirectoryHandlers[s3DirectoryPath](success, s3DirectoryPath);
+                            m_downloadDirectoryHandlers.Remove(s3DirectoryPath);
                         }
                     });
                 }
@@ -983,9 +974,7 @@ namespace Velverix.AWS
         {
             try
             {
-                // Directory uploads are keyed by the local directory path, and
-                // OnUploadDirectoryProgress looks the handler up again by request.Directory. The
-                // two must stay the same string for the lookup to match.
+                // Directory uploads are keyed by the local directory path.
                 if (m_uploadDirectoryHandlers.ContainsKey(directoryPath))
                 {
                     throw new Exception("Cannot upload directory:" + directoryPath + " . An upload with the same directory is already in progress!");
@@ -1024,12 +1013,10 @@ namespace Velverix.AWS
 
                     fileTransferUtility.UploadDirectory(request, (success) =>
                     {
-                        if (!success)
+                        if (m_uploadDirectoryHandlers.ContainsKey(directoryPath))
                         {
-                            if (m_uploadDirectoryHandlers.ContainsKey(directoryPath))
-                            {
-                                m_uploadDirectoryHandlers.Remove(directoryPath);
-                            }
+                            m_uploadDirectoryHandlers[directoryPath](success, directoryPath);
+                            m_uploadDirectoryHandlers.Remove(directoryPath);
                         }
                     });
                 }
@@ -1199,90 +1186,17 @@ namespace Velverix.AWS
 
         private void OnDownloadFileProgress(object sender, WriteObjectProgressArgs e)
         {
-            // Completion is taken from the progress value. The SDK sends the download request,
-            // whose Key matches the dictionary key.
-            if (e.PercentDone >= 100)
-            {
-                TransferUtilityDownloadRequest request = sender as TransferUtilityDownloadRequest;
-                if (request != null)
-                {
-                    if (m_downloadFileHandlers.ContainsKey(request.Key))
-                    {
-                        // The handler is called before removal, so re-downloading the same key
-                        // from inside the handler is refused.
-                        m_downloadFileHandlers[request.Key](true, request.Key);
-                        m_downloadFileHandlers.Remove(request.Key);
-                    }
-                    else
-                    {
-                        Debug.LogError("(Velverix)Amazon S3 - An download file command was completed, but no valid event handler was found.");
-                    }
-                }
-                else
-                {
-                    Debug.LogError("(Velverix)Amazon S3 - An download file command was completed, but no valid event handler was found.");
-                }
-            }
+            Debug.Log("Download progress: " + e.Key + " -> " + e.PercentDone);
         }
 
-        // Note! This callback might not get invoked at all. Not sure if it works in the current version of the Amazon AWS SDK. (haven't tested it personally)
         void OnDownloadDirectoryProgress(object sender, DownloadDirectoryProgressArgs e)
         {
-            // Completion is treated as reached once the downloaded count reaches the total. With
-            // zero files in the directory, the first event counts as completion.
-            if (e.NumberOfFilesDownloaded >= e.TotalNumberOfFiles)
-            {
-                TransferUtilityDownloadDirectoryRequest request = sender as TransferUtilityDownloadDirectoryRequest;
-
-                if (request != null)
-                {
-                    // The lookup uses S3Directory, the same string the entry was added under in
-                    // DownloadDirectory.
-                    if (m_downloadDirectoryHandlers.ContainsKey(request.S3Directory))
-                    {
-                        m_downloadDirectoryHandlers[request.S3Directory](true, request.S3Directory);
-                        m_downloadDirectoryHandlers.Remove(request.S3Directory);
-                    }
-                    else
-                    {
-                        Debug.LogError("(Velverix)Amazon S3 - An download directory command was completed, but no valid event handler was found.");
-                    }
-                }
-                else
-                {
-                    Debug.LogError("(Velverix)Amazon S3 - An download directory command was completed, but no valid event handler was found.");
-                }
-            }
+            Debug.Log("Download directory progress: " + e.NumberOfFilesDownloaded + " / " + e.TotalNumberOfFiles);
         }
 
-        // Note! This callback don't seem to get invoked at all. Not sure why.
-        // A lackluster feature in the current version of the Amazon AWS SDK.
         void OnUploadDirectoryProgress(object sender, UploadDirectoryProgressArgs e)
         {
-            // This callback can't be trusted to run at all, so it's insensible to check for a latest response.
-            if (e.NumberOfFilesUploaded == e.TotalNumberOfFiles)
-            {
-                TransferUtilityUploadDirectoryRequest request = sender as TransferUtilityUploadDirectoryRequest;
-
-                if (request != null)
-                {
-                    if (m_uploadDirectoryHandlers.ContainsKey(request.Directory))
-                    {
-                        // The handler is called before removal, so uploading the same directory
-                        // again from inside it is refused.
-                        m_uploadDirectoryHandlers[request.Directory](true, request.Directory);
-                        m_uploadDirectoryHandlers.Remove(request.Directory);
-                    }
-                    else
-                    {
-                        Debug.LogError("(Velverix)Amazon S3 - An upload directory command was completed, but no valid event handler was found.");
-                    }
-                }
-                else
-                {
-                    Debug.LogError("(Velverix)Amazon S3 - An upload directory command was completed, but no valid event handler was found.");
-                }
-            }
+            Debug.Log("Upload directory progress: " + e.NumberOfFilesUploaded + " / " + e.TotalNumberOfFiles);
         }
     }
 }
