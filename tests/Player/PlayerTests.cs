@@ -115,6 +115,30 @@ namespace Tests.Player
             Until(() => PageName(FlowLayers.Content) == "Idle");
         }
 
+        [Fact]
+        public void FloorVideo_PlaysAMovLeftInStreamingAssetsAndWarnsWhenItIsMissing()
+        {
+            const string id = "1adb1d2c-d291-4289-9386-5bfed60b3b6f", mp4 = "/contentengine/assets/mp4/" + id + "__46d429e2-203b-48fc-abab-f52d06c384d6.mp4";
+            string mov = mp4.Replace("mp4", "mov"), info = Path.Combine(Streaming, "contentengine/1", id + ".json");
+            File.Move(Streaming + mp4, Path.Combine(Directory.CreateDirectory(Path.GetDirectoryName(Streaming + mov)).FullName, Path.GetFileName(mov)));
+            File.WriteAllText(Path.Combine(Streaming, "manifest.txt"), File.ReadAllText(Path.Combine(Streaming, "manifest.txt")).Replace(mp4, mov));
+            File.WriteAllText(info, File.ReadAllText(info).Replace(".mp4", ".mov"));
+            Boot();
+            Assert.False(File.Exists(Data + mov));
+            Commands.Click("PlayVideo");
+            Until(() => PageName(FlowLayers.Content) == "Floor Video" && Active<VideoUI>().Click != null);
+            Assert.DoesNotContain("did not point to a file", Log.ToString());
+            Active<MediaPlayer>().EndPlayback();
+            Until(() => PageName(FlowLayers.Content) == "Idle" && ActiveStateAnnouncer.instance.StateChanged != null);
+
+            File.Delete(Streaming + mov);
+            Commands.Click("PlayVideo");
+            Until(() => PageName(FlowLayers.Content) == "Floor Video" && Active<VideoUI>().Click != null);
+            Assert.Contains("File " + id + " had a path that did not point to a file: " + Streaming + mov, Log.ToString());
+            Commands.Click("StopVideo");
+            Until(() => PageName(FlowLayers.Content) == "Idle");
+        }
+
         sealed class Syncer : ISyncable
         {
             public event Action SyncStarted, SyncFinished;
