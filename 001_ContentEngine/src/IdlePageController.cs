@@ -127,6 +127,7 @@ public class IdlePageController : PageController
 
         // stop listening so we don't cause a null reference on next page etc..
         ActiveStateAnnouncer.instance.StateChanged -= HandleASAStateChanged;
+        StopRoutines();
         Debug.Log("Finish");
         // Passing a zero delay resets the overlay at once as the page finishes.
         var c3 = ScheduleCoroutine(MarkerLostRoutine(0));

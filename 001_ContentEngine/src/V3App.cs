@@ -195,6 +195,9 @@ public abstract class V3App : BaseBehavior
 			// Navigate back to the root page
 			LoadInitialPages();
 		}
+
+		if (DidRefreshMap != null)
+			DidRefreshMap(Map);
 	}
 
 	/// <summary>

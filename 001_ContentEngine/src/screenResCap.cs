@@ -21,7 +21,7 @@ public class screenResCap : MonoBehaviour {
             yield return new WaitForSeconds(1f);
             // The second argument is a supersize factor, so the image is saved at twice the screen
             // resolution.
-            Application.CaptureScreenshot("/Users/devuser/Desktop/UnityScreenCapture.png", 2); 
+            Application.CaptureScreenshot(Application.persistentDataPath + "/UnityScreenCapture.png", 2); 
             isTakingPic = false;
      }
 	void Update()  {

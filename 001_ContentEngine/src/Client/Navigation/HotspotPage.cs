@@ -51,14 +51,14 @@ namespace Client.Navigation
         }
 
         /// <summary>
-        /// Null args are rejected, so this provider never becomes a root page and is only reached
-        /// with an item id.
+        /// Null args, or args with no item id, are rejected, so this provider never becomes a root page
+        /// and is only reached with an item id.
         /// </summary>
         public override bool ValidateArgs(PageArgs args)
         {
             // A direct cast throws for any other PageArgs type instead of returning false.
             var typedArgs = (HotspotPageArgs)args;
-            if (typedArgs == null)
+            if (typedArgs == null || typedArgs.item == null)
                 return false;
             return true;
         }

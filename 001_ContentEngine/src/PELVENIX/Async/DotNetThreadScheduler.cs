@@ -117,7 +117,7 @@ namespace PELVENIX.Async
 		/// </summary>
 		public void Schedule(Action action, string taskName = null, float delaySeconds = 0)
 		{
-			var delayedAction = new DelayedAction(action, delaySeconds);
+			var delayedAction = new DelayedAction(action, delaySeconds, taskName);
 
 			if (taskName != null)
 			{
