@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Amazon.S3;
 using Amazon.S3.Model;
 using UnityEngine;
@@ -78,6 +79,8 @@ namespace Tests.S3
             AmazonS3Utility s3 = Ready();
             CreateBucket(s3);
             Assert.True(Upload(s3, "inside", S3CannedACL.Private));
+            // More objects than one listing returns.
+            Parallel.For(0, 1000, new ParallelOptions { MaxDegreeOfParallelism = 8 }, i => s3.Client.PutObjectAsync(new PutObjectRequest { BucketName = Bucket, Key = "k" + i, ContentBody = "x" }).Wait());
             Assert.Contains(Bucket, Buckets(s3));
 
             Assert.True(Await<bool>(done => s3.DeleteBucket(Bucket, (ok, name) => done(ok && name == Bucket))));

@@ -320,10 +320,19 @@ namespace Velverix.AWS
                 {
                     if (success)
                     {
-                        // The listing is a single ListObjects call, and the SDK caps each page at
-                        // 1000 keys. A bucket holding more keys than one page returns is only
-                        // partly emptied, and the later bucket delete can then fail.
-                        DeleteFiles(bucketName, objectsInBucket, (onDone));
+                        // A listing returns at most 1000 keys, so the bucket is listed again after
+                        // each deleted page until a listing comes back empty.
+                        DeleteFiles(bucketName, objectsInBucket, (deleted) =>
+                        {
+                            if (deleted && objectsInBucket.Count > 0)
+                            {
+                                DeleteAllFiles(bucketName, onDone);
+                            }
+                            else if (onDone != null)
+                            {
+                                onDone(deleted);
+                            }
+                        });
                     }
                     else
                     {
@@ -387,9 +396,9 @@ namespace Velverix.AWS
 
                     if (onDone != null)
                     {
-                        // Success is judged only by the response being non-null. Per-key errors
-                        // inside the response are not inspected.
-                        onDone(response != null);
+                        // A key that failed to delete is a failure, or the bucket would be
+                        // listed and emptied again without end.
+                        onDone(response != null && response.DeleteErrors.Count == 0);
                     }
                 });
             }
