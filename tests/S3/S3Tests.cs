@@ -157,12 +157,18 @@ namespace Tests.S3
             Func<bool> onMain = () => Thread.CurrentThread.ManagedThreadId == main;
             Func<bool> onServer = () => s3.Client.ListObjectsV2Async(new ListObjectsV2Request { BucketName = Bucket }).Result.S3Objects.Sum(o => o.Size) == sizes.Sum();
 
-            Assert.True(Await<bool>(done => s3.UploadDirectory(Bucket, "dir", up, false, null, (ok, d) => done(ok && onMain() && onServer()))));
+            // A second start of a running transfer is refused and leaves the first to report its end.
+            int refused = 0;
+            S3UploadEventHandler refuse = (ok, k) => refused += ok ? 0 : 1;
+            Assert.True(Await<bool>(done => { s3.UploadDirectory(Bucket, "dir", up, false, null, (ok, d) => done(ok && onMain() && onServer())); s3.UploadDirectory(Bucket, "dir", up, false, null, (ok, d) => refuse(ok, d)); }));
+            string one = Path.Combine(up, "83.bin");
+            Assert.True(Await<bool>(done => { s3.UploadFile(Bucket, one, "one", (ok, k) => done(ok)); s3.UploadFile(Bucket, one, "one", refuse); }));
             foreach (int size in sizes)
             {
                 string file = Path.Combine(down, size + ".bin");
-                Assert.True(Await<bool>(done => s3.DownloadFile(Bucket, "dir/" + size + ".bin", file, (ok, key) => done(ok && onMain() && Size(file) == size))));
+                Assert.True(Await<bool>(done => { s3.DownloadFile(Bucket, "dir/" + size + ".bin", file, (ok, key) => done(ok && onMain() && Size(file) == size)); s3.DownloadFile(Bucket, "dir/" + size + ".bin", file, (ok, key) => refuse(ok, key)); }));
             }
+            Assert.Equal(5, refused);
             Assert.True(Await<bool>(done => s3.DownloadDirectory(Bucket, "dir", tree, true, (ok, d) => done(ok && onMain() && sizes.All(size => Size(Path.Combine(tree, size + ".bin")) == size)))));
             Assert.False(Await<bool>(done => s3.DownloadFile(Bucket, "missing", Path.Combine(Dir, "missing"), (ok, key) => done(ok))));
             Assert.Empty(s3.FileDownloadsInProgress);

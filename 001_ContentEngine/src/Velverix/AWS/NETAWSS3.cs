@@ -550,6 +550,7 @@ namespace Velverix.AWS
         /// <param name="onDownloadStreanEventHandler">This gets invoked when the download is finished either in success or failure. The stream parameter is an empty stream if the download fails.</param>
         public void DownloadStream(string bucketName, string key, S3DownloadStreamEventHandler onDownloadStreanEventHandler)
         {
+            bool added = false;
             try
             {
                 // Stream downloads share m_downloadFileHandlers with file downloads. A stream
@@ -569,6 +570,7 @@ namespace Velverix.AWS
                 // Note: This is so that the FileDownloadsInProgress Keycollection returns the download.
                 // Could be refactored so that the FileDownloadsInProgress has its own separate event handler collection.
                 m_downloadFileHandlers.Add(key, (success, streamKey) => { });
+                added = true;
 
                 // The TransferUtility is disposed when this block exits, which may be before the
                 // asynchronous callback runs.
@@ -595,9 +597,8 @@ namespace Velverix.AWS
             catch (Exception ex)
             {
                 // The catch also runs when the guard above throws because the key is already in
-                // use. In that case this removes the entry that belongs to the earlier,
-                // still-running download, so that key no longer shows as in progress.
-                if (m_downloadFileHandlers.ContainsKey(key))
+                // use. The entry then belongs to the earlier, still-running download and stays.
+                if (added && m_downloadFileHandlers.ContainsKey(key))
                 {
                     m_downloadFileHandlers.Remove(key);
                 }
@@ -632,6 +633,7 @@ namespace Velverix.AWS
         /// verified that the server handled the upload correctly, and that the file has gone valid checks.</param>
         public void DownloadFile(string bucketName, string key, string destinationPath, S3DownloadFileEventHandler onDownloadFileEventHandler)
         {
+            bool added = false;
             try
             {
                 if (m_downloadFileHandlers.ContainsKey(key))
@@ -648,6 +650,7 @@ namespace Velverix.AWS
 
                 // The caller's handler is kept under the key until the download's result reports it.
                 m_downloadFileHandlers.Add(key, onDownloadFileEventHandler);
+                added = true;
 
                 using (TransferUtility fileTransferUtility = new TransferUtility(m_client))
                 {
@@ -672,7 +675,7 @@ namespace Velverix.AWS
             }
             catch (Exception ex)
             {
-                if (m_downloadFileHandlers.ContainsKey(key))
+                if (added && m_downloadFileHandlers.ContainsKey(key))
                 {
                     m_downloadFileHandlers.Remove(key);
                 }
@@ -705,6 +708,7 @@ namespace Velverix.AWS
         /// call the client's WriteObjectProgressEvents, which notifies the current progress of the download.</param>
         public void DownloadDirectory(string bucketName, string s3DirectoryPath, string savePath, bool recursive, S3DownloadDirectoryEventHandler onDownloadDirectoryEventHandler)
         {
+            bool added = false;
             try
             {
                 if (m_downloadDirectoryHandlers.ContainsKey(s3DirectoryPath))
@@ -721,6 +725,7 @@ namespace Velverix.AWS
                 // same path in two different buckets counts as the same transfer and is refused
                 // while one is running.
                 m_downloadDirectoryHandlers.Add(s3DirectoryPath, onDownloadDirectoryEventHandler);
+                added = true;
 
                 using (TransferUtility fileTransferUtility = new TransferUtility(m_client))
                 {
@@ -744,9 +749,9 @@ namespace Velverix.AWS
                     });
                 }
             }
-            catch (AmazonS3Exception e)
+            catch (Exception e)
             {
-                if (m_downloadDirectoryHandlers.ContainsKey(s3DirectoryPath))
+                if (added && m_downloadDirectoryHandlers.ContainsKey(s3DirectoryPath))
                 {
                     m_downloadDirectoryHandlers.Remove(s3DirectoryPath);
                 }
@@ -795,6 +800,7 @@ namespace Velverix.AWS
         /// and that the file has gone valid checks.</param>
         public void UploadStream(string bucketName, Stream stream, string key, S3CannedACL cannedACL, S3UploadEventHandler onUploadHandler)
         {
+            bool added = false;
             try
             {
                 if (m_uploadHandlers.ContainsKey(key))
@@ -809,6 +815,7 @@ namespace Velverix.AWS
 
                 // The handler is stored under the S3 key until the upload's result reports it.
                 m_uploadHandlers.Add(key, onUploadHandler);
+                added = true;
                 using (TransferUtility fileTransferUtility = new TransferUtility(m_client))
                 {
                     TransferUtilityUploadRequest request = new TransferUtilityUploadRequest();
@@ -831,9 +838,9 @@ namespace Velverix.AWS
                     });
                 }
             }
-            catch (AmazonS3Exception e)
+            catch (Exception e)
             {
-                if (m_uploadHandlers.ContainsKey(key))
+                if (added && m_uploadHandlers.ContainsKey(key))
                 {
                     m_uploadHandlers.Remove(key);
                 }
@@ -880,6 +887,7 @@ namespace Velverix.AWS
         /// and that the file has gone valid checks.</param>
         public void UploadFile(string bucketName, string filePath, string key, S3CannedACL cannedACL, S3UploadEventHandler onUploadHandler)
         {
+            bool added = false;
             try
             {
                 if (m_uploadHandlers.ContainsKey(key))
@@ -895,6 +903,7 @@ namespace Velverix.AWS
                 // Uploads from a file and from a stream share m_uploadHandlers. A file upload and
                 // a stream upload to the same key cannot run at the same time.
                 m_uploadHandlers.Add(key, onUploadHandler);
+                added = true;
 
                 using (TransferUtility fileTransferUtility = new TransferUtility(m_client))
                 {
@@ -915,9 +924,9 @@ namespace Velverix.AWS
                     });
                 }
             }
-            catch (AmazonS3Exception e)
+            catch (Exception e)
             {
-                if (m_uploadHandlers.ContainsKey(key))
+                if (added && m_uploadHandlers.ContainsKey(key))
                 {
                     m_uploadHandlers.Remove(key);
                 }
@@ -981,6 +990,7 @@ namespace Velverix.AWS
         /// and that the file has gone valid checks.</param>
         public void UploadDirectory(string bucketName, string uploadPath, string directoryPath, bool recursively, string searchPattern, S3CannedACL cannedACL, S3UploadDirectoryEventHandler onUploadDirectoryHandler)
         {
+            bool added = false;
             try
             {
                 // Directory uploads are keyed by the local directory path.
@@ -995,6 +1005,7 @@ namespace Velverix.AWS
                 }
 
                 m_uploadDirectoryHandlers.Add(directoryPath, onUploadDirectoryHandler);
+                added = true;
 
                 using (TransferUtility fileTransferUtility = new TransferUtility(m_client))
                 {
@@ -1032,7 +1043,7 @@ namespace Velverix.AWS
             }
             catch (Exception e)
             {
-                if (m_uploadDirectoryHandlers.ContainsKey(directoryPath))
+                if (added && m_uploadDirectoryHandlers.ContainsKey(directoryPath))
                 {
                     m_uploadDirectoryHandlers.Remove(directoryPath);
                 }
