@@ -52,12 +52,13 @@ namespace Tests.ContentEngine
                 var a2 = new TagGroup { Name = "a2" };
                 e.Repo.Add(a2);
                 e.Repo.Add(new TagGroup { Name = "b" });
+                e.Repo.Update(new TagGroup { UID = a2.UID, Name = "a2" });
                 Assert.Equal(new[] { a, a2 }, live.Get());
                 a.Name = "z";
                 e.Repo.Update(a);
                 e.Repo.Delete(a2);
                 Assert.Empty(live.Get());
-                Assert.Equal(new[] { "PocoAdded:a2", "PocoChanged:z", "PocoDeleted:a2" }, changes);
+                Assert.Equal(new[] { "PocoAdded:a2", "PocoChanged:a2", "PocoChanged:z", "PocoDeleted:a2" }, changes);
             }
             finally
             {

@@ -47,7 +47,7 @@ namespace ContentEngine.Services.Events
         [Flags]
         public enum EventTypes
         {
-            PocoAdded = 0,
+            PocoAdded = 16,
             PocoChanged = 1,
             PocoDeleted = 2,
 
@@ -300,7 +300,8 @@ namespace ContentEngine.Services.Events
                             {
                                 Console.Write("stop");
                             }
-                            _value.Add(thisOne);
+                            else
+                                _value.Add(thisOne);
                         }
 
                         if (addedPocos == null)
