@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -7,6 +8,7 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using ContentEngine.Core.Interfaces;
+using ContentEngine.Services.Sync;
 using Xunit;
 using FileInfo = ContentEngine.Core.Assets.FileInfo;
 
@@ -136,6 +138,35 @@ namespace Tests.ContentEngine
             Assert.Null(e.Files.Get(orphan));
             Assert.Null(e.Files.Get(wrongSize.UID));
             Assert.Null(e.Files.Get(notUploaded.UID));
+        }
+
+        sealed class Syncer : ISyncable
+        {
+            public event Action SyncStarted, SyncFailed, SyncFinished;
+            public event Action<float> SyncProgress { add { } remove { } }
+            public event Action<string> SyncLog { add { } remove { } }
+            public bool IsSyncActive => false;
+            public float SyncPercentComplete => 0;
+            public bool Fails;
+            public int Runs;
+            public void Sync(SyncParams p) { Runs++; SyncStarted(); if (Fails) SyncFailed(); else SyncFinished(); }
+            public void CancelSync() { }
+        }
+
+        [Fact]
+        public void SyncGroup_AChildsFailureEndsTheGroupAsFailed()
+        {
+            var failing = new Syncer { Fails = true };
+            var next = new Syncer();
+            var group = new SyncableGroup(false, failing, next);
+            var ends = new List<string>();
+            group.SyncFinished += () => ends.Add("finished");
+            group.SyncFailed += () => ends.Add("failed");
+
+            group.Sync(new SyncParams());
+
+            Assert.Equal(new[] { "failed" }, ends);
+            Assert.Equal(0, next.Runs);
         }
     }
 }

@@ -17,6 +17,7 @@ namespace ContentEngine.Services.Sync
         private bool syncSequentially;
         private int currentSyncerIndex;
         private SyncParams syncParams;
+        private bool syncFailed;
 
         public SyncableGroup(bool syncAllAtOnce, params ISyncable[] components)
         {
@@ -80,6 +81,7 @@ namespace ContentEngine.Services.Sync
             if (!IsSyncActive && syncers != null && syncers.Length > 0)
             {
                 syncParams = parameters;
+                syncFailed = false;
                 // Marks the group active straight away, before any child raises SyncStarted, so a
                 // second Sync call in between does nothing.
                 _syncStarting = true;
@@ -175,8 +177,7 @@ namespace ContentEngine.Services.Sync
 
         private void ThisSyncer_SyncFailed()
         {
-            // A failure is handled like a finish; the flag is not used, so the group only ever
-            // reports SyncFinished.
+            // A failure ends the group like a finish, but the group then reports SyncFailed.
             ThisSyncer_SyncFinished(true);
         }
 
@@ -191,6 +192,7 @@ namespace ContentEngine.Services.Sync
         {
             if (isActive)
             {
+                syncFailed |= failed;
                 if (!syncSequentially)
                 {
                     for (int i = 0; i < syncers.Length; ++i)
@@ -204,9 +206,10 @@ namespace ContentEngine.Services.Sync
                     }
 
                     ThisSyncer_SyncLog("App sync Finished");
-                    if (SyncFinished != null)
+                    Action done = syncFailed ? SyncFailed : SyncFinished;
+                    if (done != null)
                     {
-                        SyncFinished();
+                        done();
                     }
                     isActive = false;
                 }
@@ -217,16 +220,17 @@ namespace ContentEngine.Services.Sync
                     if (!syncers[currentSyncerIndex].IsSyncActive)
                     {
                         ++currentSyncerIndex;
-                        if (currentSyncerIndex < syncers.Length)
+                        if (!syncFailed && currentSyncerIndex < syncers.Length)
                         {
                             syncers[currentSyncerIndex].Sync(syncParams);
                         }
                         else
                         {
                             ThisSyncer_SyncLog("App sync Finished");
-                            if (SyncFinished != null)
+                            Action done = syncFailed ? SyncFailed : SyncFinished;
+                            if (done != null)
                             {
-                                SyncFinished();
+                                done();
                             }
                             isActive = false;
                         }
