@@ -104,8 +104,8 @@ namespace ContentEngine.Services.Sync
         private void BeginSync()
         {
             bytesSynced = 0;
-            // Progress restarts at zero bytes synced, but bytesToSync is never reset here, so it
-            // keeps growing across runs.
+            // Progress restarts at zero bytes synced, out of the bytes now queued or in flight.
+            bytesToSync = _sourceQueue.Concat(_activeRecords).Sum(f => f.bytecount);
             filesToSync = _sourceQueue.Count;
 
             if (_sourceQueue.Count > 0)
@@ -360,8 +360,8 @@ namespace ContentEngine.Services.Sync
                         else
                         {
                             taskFinished(remoteFile.Value, false);
+                            File.Delete(downloadDest);
                         }
-                        File.Delete(downloadDest);
                     });
                 }
 
