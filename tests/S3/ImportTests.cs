@@ -67,11 +67,15 @@ namespace Tests.S3
             string key = "contentengine/" + file.UID + ".png";
             Assert.Equal("https://s3.amazonaws.com/" + Bucket + "/" + key, file.RemoteURL);
             Assert.Equal(asset.UID, AssetExtensions.CreateFromFile(png).UID);
+            string other = Path.Combine(e.Root, "other.png");
+            File.WriteAllBytes(other, new byte[] { 137, 80, 78, 71, 3, 2, 1 });
+            FileInfo otherFile = ((ImageAsset)AssetExtensions.CreateFromFile(other))["en"].Get();
+            Assert.NotEqual(file.UID, otherFile.UID);
 
             FileInfo notes = AssetExtensions.UploadFile(new byte[] { 7, 7 }, "notes.txt", ".txt");
             Uploaded();
             Assert.Equal(new byte[] { 7, 7 }, CE.Files.GetBytes(notes.UID));
-            Assert.Equal(new[] { key, "contentengine/" + notes.UID + ".txt" }.OrderBy(k => k), Keys(AmazonS3Wrapper.Service).OrderBy(k => k));
+            Assert.Equal(new[] { key, "contentengine/" + otherFile.UID + ".png", "contentengine/" + notes.UID + ".txt" }.OrderBy(k => k), Keys(AmazonS3Wrapper.Service).OrderBy(k => k));
         }
 
         [Fact]

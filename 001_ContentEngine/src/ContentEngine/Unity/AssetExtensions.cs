@@ -136,7 +136,8 @@ namespace ContentEngine.Unity {
                         // The 4x4 size is only a placeholder, because LoadImage resizes the
                         // texture to the image's dimensions.
                         tRef = new Texture2D(4, 4);
-                        tRef.LoadImage(bytes);
+                        if (!tRef.LoadImage(bytes))
+                            tRef = null;
 
                         if (tRef == null)
                         {
@@ -420,8 +421,9 @@ namespace ContentEngine.Unity {
             // First try to locate an equivalent asset in the local DB (equivalent being the same filesize and previously having been added)
             var comparativeAsset = (FileInfo)CE.Data.GetAll().Where(a => a is FileInfo && ((FileInfo)a).Bytes == data.Length && ((FileInfo)a).IsSource).FirstOrDefault();
 
-            // Here a file of the same size is reused without any byte comparison.
-            if (comparativeAsset != null && comparativeAsset.Asset != null && comparativeAsset.Asset.Get() != null)
+            // A file of the same size is reused only when its bytes are the same.
+            if (comparativeAsset != null && comparativeAsset.Asset != null && comparativeAsset.Asset.Get() != null
+                && System.IO.File.Exists(comparativeAsset.GetPath()) && System.IO.File.ReadAllBytes(comparativeAsset.GetPath()).SequenceEqual(data))
             {
                 return (LocalizableAsset<ScalarReference<FileInfo>>)comparativeAsset.Asset.Get();
             }
