@@ -55,9 +55,9 @@ namespace ContentEngine.RemoteStorage
 			var absFilePath = System.IO.Path.Combine(filePath, fileName);
 			if (System.IO.File.Exists(absFilePath))
 			{
-				// File.Open with only a mode opens for read and write and shares nothing, so other
-				// opens of the file fail until Dispose.
-				fileStream = System.IO.File.Open(absFilePath, System.IO.FileMode.Open);
+				// The file is opened for reading only and shares nothing, so other opens of the file
+				// fail until Dispose.
+				fileStream = System.IO.File.Open(absFilePath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
 			}
 			SourceStream = fileStream;
 		}
