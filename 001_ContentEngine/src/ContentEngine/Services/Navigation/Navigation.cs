@@ -117,8 +117,11 @@ namespace ContentEngine.Services.Navigation
                 if (toks.Length == 2)
                 {
                     Type pageArgType = map.GetPageArgsType(pageType);
-                    args = (PageArgs)Activator.CreateInstance(pageArgType, false);
-                    args.ApplyString(toks[1]);
+                    if (pageArgType != null)
+                    {
+                        args = (PageArgs)Activator.CreateInstance(pageArgType, false);
+                        args.ApplyString(toks[1]);
+                    }
                 }
             }
             PageRequest r = new PageRequest(pageType, args);
