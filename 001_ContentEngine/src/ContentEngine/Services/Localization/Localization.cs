@@ -72,7 +72,7 @@ namespace ContentEngine.Services.Localization
                 hashMaker = new MD5CryptoServiceProvider();
             }
             //The pad string must match the one used in other locations.
-            byte[] byteHash = Encoding.Default.GetBytes("lclzn-" + str);
+            byte[] byteHash = Encoding.UTF8.GetBytes("lclzn-" + str);
             byte[] hash = hashMaker.ComputeHash(byteHash);
             return new Guid(hash);
         }
