@@ -105,7 +105,7 @@ namespace ContentEngine.Services.Sync
         {
             bytesSynced = 0;
             // Progress restarts at zero bytes synced, out of the bytes now queued or in flight.
-            bytesToSync = _sourceQueue.Concat(_activeRecords).Sum(f => f.bytecount);
+            lock (this) bytesToSync = _sourceQueue.Concat(_activeRecords).Sum(f => f.bytecount);
             filesToSync = _sourceQueue.Count;
 
             if (_sourceQueue.Count > 0)
