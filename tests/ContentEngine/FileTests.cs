@@ -7,6 +7,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
+using ContentEngine.App;
 using ContentEngine.Core.Interfaces;
 using ContentEngine.Services.Sync;
 using Xunit;
@@ -30,12 +31,16 @@ namespace Tests.ContentEngine
             var events = new ConcurrentQueue<string>();
             e.Files.Changed += r => events.Enqueue("Changed");
             e.Files.Removed += r => events.Enqueue("Removed");
+            int added = 0;
+            e.Files.Added += r => Interlocked.Increment(ref added);
 
             Assert.Equal(".mp4", e.Files.Get(bundled).Value.extension);
             Assert.Equal(new byte[] { 9, 9 }, e.Files.GetBytes(bundled));
             bool done = false;
             e.Files.Put(source, photo, rev1, ok => done = ok);
             Assert.True(done);
+            Thread.Sleep(500);
+            Assert.Equal(1, added);
             Assert.Equal(new byte[] { 1, 2, 3 }, e.Files.GetBytes(photo));
             var first = e.Files.Get(photo).Value;
             Assert.StartsWith(Path.Combine(e.PersistentData, "assets", "png"), first.path);
@@ -52,6 +57,13 @@ namespace Tests.ContentEngine
             Assert.False(e.Files.Remove(photo));
             Assert.Null(e.Files.GetBytes(photo));
             Assert.Equal(new[] { "Changed", "Removed" }, events.Distinct());
+
+            var bare = new FileSystemFileCacheHandler(new FileSystemFileCacheHandler.SourceDirectory { DirectoryPath = Path.Combine(e.Root, "bare") });
+            bare.PutBytes(new byte[] { 5 }, ".png", photo, rev1, null);
+            Assert.StartsWith(Path.Combine(e.Root, "bare", "png"), bare.Get(photo).Value.path);
+            Assert.Throws<DirectoryNotFoundException>(() => new FileSystemFileCacheHandler(new FileSystemFileCacheHandler.SourceDirectory { DirectoryPath = Path.Combine(e.Root, "none/"), ReadOnly = true }));
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
         }
 
         // Serves body at url; with a gate, each answer waits until the gate is set.

@@ -21,6 +21,7 @@ namespace ContentEngine.App
         }
 
         public SourceDirectory[] SourceDirs            { get; private set; }
+        // Locked on every use: the watchers and the file syncer's workers call in on other threads.
         private Dictionary<Guid, FileCacheHandlerRecord> _existingFiles;
         private List<FileSystemWatcher> _fsWatchers;
 
@@ -30,9 +31,9 @@ namespace ContentEngine.App
 
             for (int i = 0; i < rootDirectories.Length; ++i)
             {
-                // The stored path is reduced to its parent directory, so a root passed as
-                // "C:/cache/" becomes "C:/cache", while "C:/cache" becomes "C:/".
-                rootDirectories[i].DirectoryPath = Path.GetDirectoryName(rootDirectories[i].DirectoryPath); 
+                // The stored path loses its trailing separator, so a root passed as "C:/cache/"
+                // or "C:/cache" becomes "C:/cache".
+                rootDirectories[i].DirectoryPath = rootDirectories[i].DirectoryPath.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
                 if (!rootDirectories[i].ReadOnly)
                 {
                     if (!Directory.Exists(rootDirectories[i].DirectoryPath))
@@ -68,7 +69,8 @@ namespace ContentEngine.App
         /// </summary>
         ~FileSystemFileCacheHandler()
         {
-            for (int i = 0; i < _fsWatchers.Count; ++i)
+            // The list is null when the constructor threw before making it.
+            for (int i = 0; _fsWatchers != null && i < _fsWatchers.Count; ++i)
             {
                 _fsWatchers[i].Created -= _fsWatcher_Created;
                 _fsWatchers[i].Renamed -= _fsWatcher_Renamed;
@@ -111,14 +113,20 @@ namespace ContentEngine.App
         public IList<FileCacheHandlerRecord> GetAll()
         {
             // Returns a copy, so later changes to the handler do not affect the caller's list.
-            return new List<FileCacheHandlerRecord>(_existingFiles.Values).ToArray();
+            lock (_existingFiles)
+            {
+                return new List<FileCacheHandlerRecord>(_existingFiles.Values).ToArray();
+            }
         }
 
         public FileCacheHandlerRecord?  Get(Guid fileID)
         {
-            if (_existingFiles.ContainsKey(fileID))
+            lock (_existingFiles)
             {
-                return _existingFiles[fileID];
+                if (_existingFiles.ContainsKey(fileID))
+                {
+                    return _existingFiles[fileID];
+                }
             }
 
             return null;
@@ -126,12 +134,15 @@ namespace ContentEngine.App
         
         public byte[]                   GetBytes(Guid fileID)
         {
-            if (_existingFiles.ContainsKey(fileID))
+            lock (_existingFiles)
             {
-                FileCacheHandlerRecord rec = _existingFiles[fileID];
-                if( File.Exists(rec.path) )
+                if (_existingFiles.ContainsKey(fileID))
                 {
-                    return File.ReadAllBytes(rec.path);
+                    FileCacheHandlerRecord rec = _existingFiles[fileID];
+                    if( File.Exists(rec.path) )
+                    {
+                        return File.ReadAllBytes(rec.path);
+                    }
                 }
             }
             return null;
@@ -165,40 +176,43 @@ namespace ContentEngine.App
                 Directory.CreateDirectory(destDir);
             }
 
-            bool isChanged = false;
-
-            // When the source is already the target path the file is not copied and the existing
-            // record is replaced, which raises Added rather than Changed.
-            if (sourcePath != absOutPath)
+            lock (_existingFiles)
             {
-                // Removes the old revision's file and raises Removed before the copy.
-                isChanged = this.Remove(fileID);
-                // File.Copy throws if the target already exists.
-                File.Copy(sourcePath, absOutPath);
-            }
+                bool isChanged = false;
 
-            var fi = new FileInfo(absOutPath);
+                // When the source is already the target path the file is not copied and the existing
+                // record is replaced, which raises Added rather than Changed.
+                if (sourcePath != absOutPath)
+                {
+                    // Removes the old revision's file and raises Removed before the copy.
+                    isChanged = this.Remove(fileID);
+                    // File.Copy throws if the target already exists.
+                    File.Copy(sourcePath, absOutPath);
+                }
 
-            var rec = new FileCacheHandlerRecord
-            {
-                fileID = fileID,
-                revID = revID,
-                path = absOutPath,
-                bytecount = fi.Length,
-                updateTimeUTC = fi.LastWriteTimeUtc,
-                extension = Path.GetExtension(absOutPath)
-            };
+                var fi = new FileInfo(absOutPath);
 
-            _existingFiles[fileID] = rec;
-            // Added fires when the record is new, and also when it existed but no Changed handler
-            // is attached.
-            if (isChanged && null != Changed)
-            {
-                Changed(rec);
-            }
-            else if (null != Added)
-            {
-                Added(rec);
+                var rec = new FileCacheHandlerRecord
+                {
+                    fileID = fileID,
+                    revID = revID,
+                    path = absOutPath,
+                    bytecount = fi.Length,
+                    updateTimeUTC = fi.LastWriteTimeUtc,
+                    extension = Path.GetExtension(absOutPath)
+                };
+
+                _existingFiles[fileID] = rec;
+                // Added fires when the record is new, and also when it existed but no Changed handler
+                // is attached.
+                if (isChanged && null != Changed)
+                {
+                    Changed(rec);
+                }
+                else if (null != Added)
+                {
+                    Added(rec);
+                }
             }
             
             if(null != callback)
@@ -232,31 +246,34 @@ namespace ContentEngine.App
                 Directory.CreateDirectory(destDir);
             }
             
-            // Removes the old revision silently, so only Changed or Added is raised for a
-            // replacement.
-            bool isChanged = this.Remove(fileID, false);
-            File.WriteAllBytes(absOutPath, data);
-
-            var fi = new FileInfo(absOutPath);
-
-            var rec = new FileCacheHandlerRecord
+            lock (_existingFiles)
             {
-                fileID = fileID,
-                revID = revID,
-                path = absOutPath,
-                extension = fi.Extension,
-                bytecount = fi.Length,
-                updateTimeUTC = fi.LastWriteTimeUtc
-            };
+                // Removes the old revision silently, so only Changed or Added is raised for a
+                // replacement.
+                bool isChanged = this.Remove(fileID, false);
+                File.WriteAllBytes(absOutPath, data);
 
-            _existingFiles[fileID] = rec;
-            if (isChanged && null != Changed)
-            {
-                Changed(rec);
-            }
-            else if (null != Added)
-            {
-                Added(rec);
+                var fi = new FileInfo(absOutPath);
+
+                var rec = new FileCacheHandlerRecord
+                {
+                    fileID = fileID,
+                    revID = revID,
+                    path = absOutPath,
+                    extension = fi.Extension,
+                    bytecount = fi.Length,
+                    updateTimeUTC = fi.LastWriteTimeUtc
+                };
+
+                _existingFiles[fileID] = rec;
+                if (isChanged && null != Changed)
+                {
+                    Changed(rec);
+                }
+                else if (null != Added)
+                {
+                    Added(rec);
+                }
             }
 
             if (null != callback)
@@ -272,23 +289,26 @@ namespace ContentEngine.App
 
         private bool Remove(Guid fileID, bool raiseEvents)
         {
-            if (_existingFiles.ContainsKey(fileID))
+            lock (_existingFiles)
             {
-                var rec = _existingFiles[fileID];
-                // The record is dropped even when its file is already gone.
-                if(File.Exists(rec.path))
+                if (_existingFiles.ContainsKey(fileID))
                 {
-                    File.Delete(rec.path);
-                }
-                _existingFiles.Remove(fileID);
+                    var rec = _existingFiles[fileID];
+                    // The record is dropped even when its file is already gone.
+                    if(File.Exists(rec.path))
+                    {
+                        File.Delete(rec.path);
+                    }
+                    _existingFiles.Remove(fileID);
 
-                if(raiseEvents && (null != Removed))
-                {
-                    Removed(rec);
+                    if(raiseEvents && (null != Removed))
+                    {
+                        Removed(rec);
+                    }
+                    return true;
                 }
-                return true;
+                return false;
             }
-            return false;
         }
 
         #endregion
@@ -352,42 +372,51 @@ namespace ContentEngine.App
 
         private void _fsWatcher_Created(object sender, System.IO.FileSystemEventArgs e)
         {
-            var rec = FileRecordFromPath(e.FullPath);
-            if (rec.HasValue)
+            lock (_existingFiles)
             {
-                // Only files whose fileID is already known are re-registered; new IDs seen by the
-                // watcher are ignored.
-                if (_existingFiles.ContainsKey(rec.Value.fileID))
+                var rec = FileRecordFromPath(e.FullPath);
+                if (rec.HasValue)
                 {
-                    Put(rec.Value.path, rec.Value.fileID, rec.Value.revID, null);
+                    // Only files whose fileID is already known are re-registered; new IDs seen by the
+                    // watcher are ignored, and so is a file already registered, such as one just put.
+                    if (_existingFiles.ContainsKey(rec.Value.fileID) && _existingFiles[rec.Value.fileID].path != e.FullPath)
+                    {
+                        Put(rec.Value.path, rec.Value.fileID, rec.Value.revID, null);
+                    }
                 }
             }
         }
 
         private void _fsWatcher_Renamed(object sender, System.IO.RenamedEventArgs e)
         {
-            var rec = FileRecordFromPath(e.FullPath);
-            if (rec.HasValue)
+            lock (_existingFiles)
             {
-                if (_existingFiles.ContainsKey(rec.Value.fileID))
+                var rec = FileRecordFromPath(e.FullPath);
+                if (rec.HasValue)
                 {
-                    Put(rec.Value.path, rec.Value.fileID, rec.Value.revID, null);
+                    if (_existingFiles.ContainsKey(rec.Value.fileID))
+                    {
+                        Put(rec.Value.path, rec.Value.fileID, rec.Value.revID, null);
+                    }
                 }
             }
         }
         
         private void _fsWatcher_Deleted(object sender, System.IO.FileSystemEventArgs e)
         {
-            var rec = FileRecordFromPath(e.FullPath);
-            if (rec.HasValue)
+            lock (_existingFiles)
             {
-                if (_existingFiles.ContainsKey(rec.Value.fileID))
+                var rec = FileRecordFromPath(e.FullPath);
+                if (rec.HasValue)
                 {
-                    // Only removes when the deleted file is the registered revision, so deleting
-                    // an older revision keeps the record.
-                    if (_existingFiles[rec.Value.fileID].path == e.FullPath)
+                    if (_existingFiles.ContainsKey(rec.Value.fileID))
                     {
-                        Remove(rec.Value.fileID);
+                        // Only removes when the deleted file is the registered revision, so deleting
+                        // an older revision keeps the record.
+                        if (_existingFiles[rec.Value.fileID].path == e.FullPath)
+                        {
+                            Remove(rec.Value.fileID);
+                        }
                     }
                 }
             }
