@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using ContentEngine.App;
@@ -142,6 +143,10 @@ namespace Tests.ContentEngine
             e.Files.PutBytes(new byte[] { 8 }, ".png", orphan, Guid.NewGuid(), null);
             var wrongSize = AddFileInfo(e, url + "big.png", 5);
             var notUploaded = AddFileInfo(e, null, 3);
+            using var cut = new TcpListener(IPAddress.Loopback, 0);
+            cut.Start();
+            Task.Run(() => { using var c = cut.AcceptTcpClient(); c.GetStream().Read(new byte[4096]); c.GetStream().Write(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 9\r\n\r\nab")); });
+            var dropped = AddFileInfo(e, "http://127.0.0.1:" + ((IPEndPoint)cut.LocalEndpoint).Port + "/cut.png", 9);
             e.AttachSyncer();
 
             SyncAndWait(e, new ConcurrentQueue<float>());
@@ -150,6 +155,7 @@ namespace Tests.ContentEngine
             Assert.Null(e.Files.Get(orphan));
             Assert.Null(e.Files.Get(wrongSize.UID));
             Assert.Null(e.Files.Get(notUploaded.UID));
+            Assert.Null(e.Files.Get(dropped.UID));
         }
 
         sealed class Syncer : ISyncable

@@ -108,9 +108,10 @@ SslPolicyErrors sslPolicyErrors)
         }
         private static void ReadCallBack(IAsyncResult asyncResult)
         {
+            RequestState rs = (RequestState)asyncResult.AsyncState;
+            bool finished = false;
             try
             {
-                RequestState rs = (RequestState)asyncResult.AsyncState;
                 Stream responseStream = rs.ResponseStream;
                 //  Read rs.BufferRead to verify that it contains data. 
                 int read = responseStream.EndRead(asyncResult);
@@ -123,6 +124,7 @@ SslPolicyErrors sslPolicyErrors)
                 else
                 {
                     //  Close down the response stream.                    
+                    finished = true;
                     rs.Callback(rs.RequestData, rs.BytesReceived, string.Empty);
 
                     responseStream.Close();
@@ -132,6 +134,11 @@ SslPolicyErrors sslPolicyErrors)
             catch (Exception ex)
             {
                 Log.Write(ex.Message, Core.Log.Level.VERBOSE);
+                // A failed read or write ends the request with what was received so far.
+                if (!finished)
+                {
+                    rs.Callback(rs.RequestData, rs.BytesReceived, ex.Message);
+                }
             }
         }
     }
