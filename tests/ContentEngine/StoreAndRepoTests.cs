@@ -6,6 +6,7 @@ using ContentEngine.App;
 using ContentEngine.Core;
 using ContentEngine.Core.Assets;
 using ContentEngine.Core.Assets.Processing;
+using ContentEngine.Core.Caches;
 using ContentEngine.Core.Interfaces;
 using ContentEngine.Services.Events;
 using Xunit;
@@ -61,9 +62,23 @@ namespace Tests.ContentEngine
             Directory.CreateDirectory(dir);
             File.WriteAllText(Path.Combine(dir, "00000000-0000-0000-0000-000000000001.json"), "[1]");
             File.WriteAllText(Path.Combine(dir, "00000000-0000-0000-0000-000000000002.json"), "{\"$type\":\"No.Such.Type, ContentEngine\"}");
+            File.WriteAllText(Path.Combine(dir, "00000000-0000-0000-0000-000000000003.json"), "{\"$type\":");
             File.WriteAllText(Path.Combine(dir, "notes.json"), "{}");
 
             Assert.Equal("good", Assert.Single(OpenStore(e, true).Load()).Name);
+        }
+
+        [Fact]
+        public void HashCache_CommitSavesWhatWasSetOrPassedAndNotWhatWasRemoved()
+        {
+            using var e = new TestEngine();
+            var cache = new HashCache(e.Repo, OpenStore(e, true));
+            TagGroup set = new TagGroup { UID = Guid.NewGuid() }, passed = new TagGroup { UID = Guid.NewGuid() }, removed = new TagGroup { UID = Guid.NewGuid() };
+            cache[set.UID] = set;
+            cache.Add(removed.UID, removed);
+            cache.Remove(removed.UID);
+            cache.Commit(passed);
+            Assert.Equal(new[] { set.UID, passed.UID }.OrderBy(g => g), OpenStore(e, true).Load().Select(p => p.UID).OrderBy(g => g));
         }
 
         [Fact]
@@ -84,6 +99,7 @@ namespace Tests.ContentEngine
                 Assert.Same(red, Assert.Single(e.Repo.GetAllOfType<TagGroup>()));
                 Assert.Same(red, Assert.Single(e.Repo.GetAllWithTag<TagGroup>("red")));
                 Assert.Equal("text", Assert.Single(e.Repo.GetAllWithTag<TextAsset>("blue")).Name);
+                Assert.Empty(e.Repo.GetAllWithTag<TagGroup>("blue"));
 
                 red.Name = "b";
                 e.Repo.Update(red);
@@ -126,6 +142,8 @@ namespace Tests.ContentEngine
             Assert.Equal("New TagGroup", made.Name);
             Assert.Same(made, e.Repo.GetDataBlock<TagGroup>(id));
             Assert.Null(e.Repo.GetDataBlock<TextAsset>(id, true));
+            var local = Guid.NewGuid();
+            Assert.Same(e.Repo.GetLocalDataBlock<TagGroup>(local, true), e.Repo.GetLocalDataBlock<TagGroup>(local, true));
         }
 
         [Fact]

@@ -156,8 +156,14 @@ namespace ContentEngine.App
                         using (var jReader = new JsonTextReader(sReader))
                         {
                             Log.Write("FileSystemJSONStore: Deserializing " + GuidToPath(guid), Log.Level.VERBOSE);
-                            // A file whose top-level JSON is not an object is logged and skipped.
-                            JObject jObj = JToken.ReadFrom(jReader) as JObject;
+                            // A file whose top-level JSON is not an object, or that is empty or
+                            // malformed, is logged and skipped.
+                            JObject jObj = null;
+                            try
+                            {
+                                jObj = JToken.ReadFrom(jReader) as JObject;
+                            }
+                            catch (JsonReaderException) { }
 
                             if (jObj != null)
                             {

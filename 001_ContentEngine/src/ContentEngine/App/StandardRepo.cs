@@ -73,10 +73,10 @@ namespace ContentEngine.App
 
         public IList<T> GetAllWithTag<T>( string tag ) where T : IPoco
         {
-            // Items matched by tag are cast to T without a type check, so an item of another type
-            // carrying the tag makes the call throw.
+            // Only items of type T are matched, so an item of another type carrying the tag is
+            // left out.
             return Cache.CacheItems.
-                Where( p => ( ( p.SysTags != null && p.SysTags.Contains( tag ) ) || ( p.ContentTags != null && p.ContentTags.Contains( tag ) ) ) ).
+                Where( p => p is T && ( ( p.SysTags != null && p.SysTags.Contains( tag ) ) || ( p.ContentTags != null && p.ContentTags.Contains( tag ) ) ) ).
                 Cast<T>().
                 ToList();
         }

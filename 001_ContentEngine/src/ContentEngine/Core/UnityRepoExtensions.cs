@@ -69,9 +69,8 @@ namespace ContentEngine.Core
 		{
 			var dataBlock = repo.Get<IPoco>(dataBlockId);
 			if (dataBlock != null) return dataBlock != null && t.IsAssignableFrom(dataBlock.GetType()) ? dataBlock : null;
-			// Unlike GetDataBlock, the created block gets a fresh ID, not dataBlockId. A second
-			// lookup with the same ID misses it and creates another one.
-			return createIfDoesntExist ? repo.CreatePoco(t, false, true) : null;
+			// As in GetDataBlock, the new block reuses the requested ID, so a later lookup finds it.
+			return createIfDoesntExist ? repo.CreatePoco(t, dataBlockId, false, true) : null;
 		}
 
 		public static IPoco GetTemporaryDataBlock(this IRepo<IPoco, Guid> repo, Type pocoType)

@@ -74,8 +74,8 @@ namespace ContentEngine.Core.Caches
         #region IDictionary
 
         /// <summary>
-        /// The indexer setter replaces the item with the same CID, or adds it when none exists, but
-        /// does not mark it for saving.
+        /// The indexer setter replaces the item with the same CID, or adds it when none exists, and
+        /// marks it for saving.
         /// </summary>
         public IPoco this[Guid key] { get => ItemCollection.FirstOrDefault(i => ContextualizationService.GetCID(i) == key); set
             {
@@ -83,12 +83,14 @@ namespace ContentEngine.Core.Caches
                 if (item != null)
                 {
                     ItemCollection.Remove(item);
+                    AddPending.Remove(item);
                     ItemCollection.Add(value);
                 }
                 else
                 {
                     ItemCollection.Add(value);
                 }
+                AddPending.Add(value);
             }
         }
 
@@ -148,15 +150,22 @@ namespace ContentEngine.Core.Caches
 
         public bool Remove(KeyValuePair<Guid, IPoco> item)
         {
+            AddPending.Remove(item.Value);
             DeletePending.Add(item.Value);
             return ItemCollection.Remove(this[item.Key]);
         }
 
         public bool Remove(Guid key)
         {
-            // When the key is missing, null is added to the pending deletes.
-            DeletePending.Add(this[key]);
-            return ItemCollection.Remove(this[key]);
+            // A missing key changes nothing; an item added since the last Commit is not saved.
+            var item = this[key];
+            if (item == null)
+            {
+                return false;
+            }
+            AddPending.Remove(item);
+            DeletePending.Add(item);
+            return ItemCollection.Remove(item);
         }
 
         public bool TryGetValue(Guid key, out IPoco value)
@@ -182,14 +191,15 @@ namespace ContentEngine.Core.Caches
         }
 
         /// <summary>
-        /// Only an empty or null call commits; the items passed in are ignored.
+        /// The items passed in are saved along with the pending changes.
         /// </summary>
         public void Commit(params IPoco[] items)
         {
-            if (items == null || items.Count() <= 0)
+            if (items != null)
             {
-                Commit();
+                AddPending.UnionWith(items);
             }
+            Commit();
         }
 
         /// <summary>
