@@ -61,7 +61,7 @@ namespace Tests.ContentEngine
             var cid = Guid.NewGuid();
             Func<string[], TextAsset> version = tags => new TextAsset { UID = cid, SysTags = tags.ToList() };
             TextAsset enUs = version(new[] { "en", "us" }), fr = version(new[] { "fr" }), frEu = version(new[] { "fr", "eu" }), enFr = version(new[] { "en", "fr" });
-            var versions = new List<IPoco> { enUs, fr, frEu, enFr };
+            var versions = new List<IPoco> { enUs, fr, frEu, enFr, new TextAsset { UID = cid, SysTags = null } };
             var flags = ContextualizationService.ContextFlags;
             try
             {
@@ -130,6 +130,15 @@ namespace Tests.ContentEngine
             Assert.Equal(ValidationRules.ISSUE_LIST_TOO_LONG, ValidationRules.ListMaxCount(new[] { 1, 2 }, 1));
             Assert.Equal(ValidationRules.PASSED, ValidationRules.AssetHasRole(titles, role));
             Assert.Equal(ValidationRules.ISSUE_ASSET_NEEDS_ROLE, ValidationRules.AssetHasRole(new List<Asset> { longTitle, new TextAsset() }, role));
+            var none = new NoResults();
+            Assert.All(new Func<int>[] { () => ValidationRules.TextMaxLength(none, 5), () => ValidationRules.TextMinLength(none, 1), () => ValidationRules.TextMatchesRegex(none, ".", RegexOptions.None),
+                () => ValidationRules.ListMinCount(none, 1), () => ValidationRules.ListMaxCount(none, 1), () => ValidationRules.AssetHasRole(none, role) }, rule => Assert.Equal(ValidationRules.ISSUE_NOT_FOUND, rule()));
+        }
+
+        class NoResults : IQuery
+        {
+            public IList<IPoco> Results => null;
+            public bool ShouldPocoBeInResults(IPoco candidate) => false;
         }
 
         [Fact]

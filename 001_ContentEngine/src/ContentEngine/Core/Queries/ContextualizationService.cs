@@ -143,7 +143,7 @@ namespace ContentEngine.Core.Queries
                 {
                     bool containsCurrentEngineTag = false;
                     bool containsOtherEngineTags = false;
-                    for (int j = 0; j < poco.SysTags.Count; j++)
+                    for (int j = 0; poco.SysTags != null && j < poco.SysTags.Count; j++)
                     {
                         string tag = poco.SysTags[j];
                         if (!tagGroup.TagsInGroup.Contains(tag))

@@ -12,7 +12,8 @@ namespace ContentEngine.Core.Validation
 {
     /// <summary>
     /// Each rule returns PASSED or one ISSUE_ code. For a query value, each result is checked as a
-    /// value of its own, and the first failing code is returned.
+    /// value of its own, and the first failing code is returned; a query whose Results is null is
+    /// not found.
     /// </summary>
     public static class ValidationRules
     {
@@ -67,6 +68,10 @@ namespace ContentEngine.Core.Validation
             if (value is IQuery)
             {
                 System.Collections.Generic.IList<IPoco> asList = ((IQuery)value).Results;
+                if (asList == null)
+                {
+                    return ISSUE_NOT_FOUND;
+                }
 
                 // Each result item is checked on its own, and the first failing code is returned.
                 foreach (IPoco item in asList)
@@ -115,6 +120,10 @@ namespace ContentEngine.Core.Validation
             if (value is IQuery)
             {
                 System.Collections.Generic.IList<IPoco> asList = ((IQuery)value).Results;
+                if (asList == null)
+                {
+                    return ISSUE_NOT_FOUND;
+                }
 
                 foreach (IPoco item in asList)
                 {
@@ -162,6 +171,10 @@ namespace ContentEngine.Core.Validation
             if (value is IQuery)
             {
                 System.Collections.Generic.IList<IPoco> asList = ((IQuery)value).Results;
+                if (asList == null)
+                {
+                    return ISSUE_NOT_FOUND;
+                }
 
                 foreach (IPoco item in asList)
                 {
@@ -209,6 +222,10 @@ namespace ContentEngine.Core.Validation
             if (value is IQuery)
             {
                 System.Collections.Generic.IList<IPoco> asList = ((IQuery)value).Results;
+                if (asList == null)
+                {
+                    return ISSUE_NOT_FOUND;
+                }
 
                 foreach (IPoco item in asList)
                 {
@@ -244,6 +261,10 @@ namespace ContentEngine.Core.Validation
             if (value is IQuery)
             {
                 System.Collections.Generic.IList<IPoco> asList = ((IQuery)value).Results;
+                if (asList == null)
+                {
+                    return ISSUE_NOT_FOUND;
+                }
 
                 foreach (IPoco item in asList)
                 {
@@ -279,6 +300,10 @@ namespace ContentEngine.Core.Validation
             if (value is IQuery)
             {
                 System.Collections.Generic.IList<IPoco> asList = ((IQuery)value).Results;
+                if (asList == null)
+                {
+                    return ISSUE_NOT_FOUND;
+                }
 
                 foreach (IPoco item in asList)
                 {
