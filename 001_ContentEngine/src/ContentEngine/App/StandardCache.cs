@@ -182,10 +182,10 @@ namespace ContentEngine.App
             if (items != null)
             {
                 CE.Events.Publish(items, EventTypes.PocoChanged);
+                // Items tagged "sys_temporary" are announced as changed but never persisted, so they
+                // live only in this cache for the current run.
+                Store.Save(items.Where(i => i.SysTags == null || !i.SysTags.Contains("sys_temporary")).ToArray());
             }
-            // Items tagged "sys_temporary" are announced as changed but never persisted, so they
-            // live only in this cache for the current run.
-            Store.Save(items.Where(i => i.SysTags == null || !i.SysTags.Contains("sys_temporary")).ToArray());
         }
 
 

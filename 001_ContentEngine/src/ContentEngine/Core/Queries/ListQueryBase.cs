@@ -32,7 +32,12 @@ namespace ContentEngine.Core.Queries
         public List<T> Get()
         {
             // HomeCache is preferred; ActiveCache is used only when HomeCache is null.
-            return Get((HomeCache ?? ActiveCache).Repository);
+            var cache = HomeCache ?? ActiveCache;
+
+            // With neither cache set, the result is empty and the repository is not touched.
+            return cache == null ?
+                new List<T>() :
+                Get(cache.Repository);
         }
 
         public virtual List<T> Get(IRepo<IPoco, Guid> repo)
