@@ -95,7 +95,7 @@ public class BGReticleAnimation : AnimationBase2
     {
         // Gives the yellow reticle a random extra z rotation between 0 and 360 degrees.
         Vector3 e = yellowIcon.target.transform.rotation.eulerAngles;
-        Vector3 rand = new Vector3(e.x, e.y, Random.Range(0, 360f));
+        Vector3 rand = new Vector3(0, 0, Random.Range(0, 360f));
         Vector3 result = e + rand;
         yellowIcon.target.transform.rotation = Quaternion.Euler(result);
     }

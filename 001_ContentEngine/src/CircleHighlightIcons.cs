@@ -96,10 +96,11 @@ public class CircleHighlightIcons : AnimationBase
         
         public void KillTweens()
         {
-            // Kills every tween targeting the image, which covers fade, move and loop; the scale
-            // tween targets a getter/setter pair rather than the image, so it may keep running
-            // into the next state's scale tween.
+            // Kills every tween targeting the image (fade and loop), the move tween on its
+            // rectTransform, and the scale tween, which targets a getter/setter pair.
             DOTween.Kill(image);
+            DOTween.Kill(image.rectTransform);
+            if (tweener_scale != null) tweener_scale.Kill();
         }
     }
 

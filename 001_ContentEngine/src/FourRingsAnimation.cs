@@ -53,12 +53,12 @@ public class FourRingsAnimation : AnimationBase
         }
 
         /// <summary>
-        /// Kills all tweens targeting the Image; the scale tween targets no object, so it is not
-        /// killed here.
+        /// Kills all tweens targeting the Image, and the scale tween, which targets no object.
         /// </summary>
         public void KillTweens()
         {
             DOTween.Kill(this.image);
+            if (tweener_scale != null) tweener_scale.Kill();
         }
     }
 

@@ -20,6 +20,7 @@ public class HomeScanAnimation : AnimationBase2
     public TextMeshProUGUI textB;
     public SimpleTextTypingUnTyping typeUntype;
     public SimpleTextAppender textAppender;
+    Tweener tweener_fill;
 
     public override ARChromeUI.ScanState currentScanState
     {
@@ -86,10 +87,10 @@ public class HomeScanAnimation : AnimationBase2
     {
         // intToAppend is read as a percentage: 40 gives a fill of 0.4.
         float amount = textAppender.intToAppend / 100f;
-        // This kills every tween on imageWhite, including a fade started by the state setter, so
-        // rapid refreshes do not stack fill tweens.
-        DOTween.Kill(imageWhite);
-        imageWhite.DOFillAmount(amount, skipAnimations ? 0 : 0.2f);
+        // Only the previous fill tween is killed, so rapid refreshes do not stack fill tweens and a
+        // fade started by the state setter runs on.
+        if (tweener_fill != null) tweener_fill.Kill();
+        tweener_fill = imageWhite.DOFillAmount(amount, skipAnimations ? 0 : 0.2f);
     }
 
     public override void Init()

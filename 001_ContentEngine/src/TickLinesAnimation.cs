@@ -36,9 +36,10 @@ public class TickLinesAnimation : AnimationBase {
         }
 
         public void KillTweens() {
-            // Kills every tween whose target is the image, the move tween included, because
-            // DOLocalMove on its transform is still targeted at the image by DOTween.
+            // Kills every tween whose target is the image, and the move tween, whose target is
+            // the image's transform.
             DG.Tweening.DOTween.Kill(image);
+            DG.Tweening.DOTween.Kill(image.transform);
         }
 
     }

@@ -21,6 +21,10 @@ namespace Tests.App
             grid.gridImage.rectTransform.sizeDelta = new Vector2(200, 100);
             var circle = Add<CircleGridAnimation>(ui.gameObject, "Circle");
             circle.image = Transparent(Add<Image>(circle.gameObject, "Image"));
+            var rings = Add<FourRingsAnimation>(ui.gameObject, "Rings");
+            rings.ringAImage = rings.ringBImage = rings.ringCImage = rings.ringDImage = Transparent(Add<Image>(rings.gameObject, "Image"));
+            var ticks = Add<TickLinesAnimation>(ui.gameObject, "Ticks");
+            ticks.tick1Image = ticks.tick2Image = ticks.tick3Image = ticks.tick4Image = Transparent(Add<Image>(ticks.gameObject, "Image"));
             ui.gameObject.SetActive(true);
             Drain(ui.DataBind(new IdleUIData(), true));
 
@@ -38,6 +42,14 @@ namespace Tests.App
             Near(new Vector2(240, 120), grid.gridImage.rectTransform.sizeDelta);
             Assert.Equal(0f, circle.image.color.a);
             Assert.Equal(0f, scanning.volume);
+
+            // Back to idle while scanning's scale and move tweens run: their ends no longer fade the rings and ticks out.
+            ui.currentScanState = IdleUI.ScanState.scanning;
+            Host.Run(0.1f);
+            ui.currentScanState = IdleUI.ScanState.idle;
+            Host.Run(1.1f);
+            Assert.Equal(1f, rings.ringAImage.color.a);
+            Assert.Equal(1f, ticks.tick1Image.color.a);
         }
 
         [Fact]
