@@ -61,8 +61,8 @@ public class SimpleButton : MonoBehaviour, IPointerDownHandler {
 
 
   public void OnPointerDown(PointerEventData eventData) {
-    // Click goes out even when clickable is false.
-    if (Click != null) Click(this);
+    // Click goes out only while clickable.
+    if (clickable && Click != null) Click(this);
   }
 
 

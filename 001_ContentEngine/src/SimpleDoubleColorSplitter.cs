@@ -69,7 +69,8 @@ public class SimpleDoubleColorSplitter : MonoBehaviour {
     var time = UnityEngine.Random.Range(randTimeRange.x, randTimeRange.y);
     var delay = UnityEngine.Random.Range(randSmallDelayRange.x, randSmallDelayRange.y);
 
-    // Assigning here replaces the stored tweener without killing the one before it.
+    // The tween before it, the endless random-fill loop included, is stopped first.
+    if (tweener != null) tweener.Kill();
     tweener = DOTween.To(() => currentFill, x => currentFill = x, to, skipAnimation ? 0f : time).SetDelay(skipAnimation ? 0f : delay).SetEase(Ease.InOutQuart);
   }
 

@@ -81,6 +81,8 @@ public class V3ScrollPager : MonoBehaviour
                 indicator.ButtonClick -= PageButton_ButtonClick;
                 Destroy(child.gameObject);
             }
+            // A removed current page passes the highlight to the last remaining one.
+            if (currentPageIndex >= pageCount) currentPageIndex = Mathf.Max(pageCount - 1, 0);
         }
 
         // Don't display indicators for 1 page.

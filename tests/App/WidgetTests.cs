@@ -47,6 +47,12 @@ namespace Tests.App
             Assert.Equal(ColorBlock.defaultColorBlock.disabledColor, pager.transform.GetChild(0).GetComponent<Image>().color);
             Assert.Equal(Color.white, pager.transform.GetChild(2).GetComponent<Image>().color);
 
+            // The current page's cell goes: the last remaining indicator takes the highlight.
+            Object.Destroy(content.transform.GetChild(2).gameObject);
+            Host.Run(0.3f);
+            Assert.Equal(2, pager.transform.childCount);
+            Assert.Equal(Color.white, pager.transform.GetChild(1).GetComponent<Image>().color);
+
             pager.transform.GetChild(0).GetComponent<V3Button>().onClick.Invoke();
             Host.Run(0.3f);
             Near(Vector2.zero, scroll.content.anchoredPosition);
@@ -73,6 +79,11 @@ namespace Tests.App
             for (int i = 0; i < 10; i++) left.onClick.Invoke();
             Host.Run(0.3f);
             Assert.Equal(0f, bar.value);
+            // A step goes from where a drag left the value.
+            bar.value = 0.5f;
+            right.onClick.Invoke();
+            Host.Run(0.3f);
+            Assert.Equal(0.6f, bar.value, 4);
         }
 
         [Fact]
@@ -128,6 +139,12 @@ namespace Tests.App
             marker.transform.position = new Vector3(960, 270, 0);
             Vector2 normalized = Vector2.zero;
             marker.NormalizedPosition += (m, np) => normalized = np;
+            var splitter = Add<SimpleDoubleColorSplitter>(root, "Splitter");
+            splitter.root = (RectTransform)splitter.transform;
+            splitter.top = Add<Image>(splitter.gameObject, "Top");
+            splitter.bottom = Add<Image>(splitter.gameObject, "Bottom");
+            splitter.MoveToNewRandFill();
+            splitter.MoveToNewFill(0.2f, true);
 
             toggle.OnPointerDown(new PointerEventData(null));
             Host.Run(2.3f);
@@ -139,6 +156,8 @@ namespace Tests.App
             Assert.True(ticks.Count > 30 && ticks.TrueForAll(t => t >= 0 && t <= 1));
             Assert.True(follow.transform.position.x > 99);
             Near(new Vector2(0.5f, 0.25f), normalized);
+            Host.Run(2f);
+            Assert.Equal(0.2f, splitter.currentFill, 4);
         }
     }
 }

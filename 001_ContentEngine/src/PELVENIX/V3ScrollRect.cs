@@ -116,7 +116,7 @@ namespace PELVENIX
                     upButton.onClick.RemoveListener(Up_Click);
                 }
                 upButton = value;
-                upButton.onClick.AddListener(Up_Click);
+                if (upButton != null) { upButton.onClick.AddListener(Up_Click); }
             }
         }
 
@@ -136,7 +136,7 @@ namespace PELVENIX
                     downButton.onClick.RemoveListener(Down_Click);
                 }
                 downButton = value;
-                downButton.onClick.AddListener(Down_Click);
+                if (downButton != null) { downButton.onClick.AddListener(Down_Click); }
             }
         }
 
@@ -156,7 +156,7 @@ namespace PELVENIX
                     leftButton.onClick.RemoveListener(Left_Click);
                 }
                 leftButton = value;
-                leftButton.onClick.AddListener(Left_Click);
+                if (leftButton != null) { leftButton.onClick.AddListener(Left_Click); }
             }
         }
 
@@ -176,7 +176,7 @@ namespace PELVENIX
                     rightButton.onClick.RemoveListener(Right_Click);
                 }
                 rightButton = value;
-                rightButton.onClick.AddListener(Right_Click);
+                if (rightButton != null) { rightButton.onClick.AddListener(Right_Click); }
             }
         }
 

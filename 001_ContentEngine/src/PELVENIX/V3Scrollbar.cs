@@ -48,6 +48,9 @@ namespace PELVENIX
         // Used for target increment/decrement increments on value.
         private float currentValue;
 
+        // The value the last tween set; any other value was moved by a drag or the linked view.
+        private float tweenedValue;
+
         protected override void Awake()
         {
             base.Awake();
@@ -60,6 +63,7 @@ namespace PELVENIX
 
             // Copy variables to manageable value.
             currentValue = value;
+            tweenedValue = value;
         }
 
         private void Up_Click()
@@ -124,6 +128,7 @@ namespace PELVENIX
 
         private void ApplyValueOffset(float offset)
         {
+            if (value != tweenedValue) { currentValue = value; }
             // Clamp between 0.0 and 1.0.
             currentValue = Mathf.Clamp(currentValue + offset, 0.0f, 1.0f);
             TweenToCurrentValue();
@@ -133,7 +138,7 @@ namespace PELVENIX
         private void TweenToCurrentValue()
         {
             // Every click starts a new tween without stopping the previous one.
-            DOTween.To(() => value, f => value = f, currentValue, ValueTweenLength);
+            DOTween.To(() => value, f => { value = f; tweenedValue = value; }, currentValue, ValueTweenLength);
         }
     }
 }
