@@ -90,7 +90,9 @@ public class ARUI : UI
 	{
 		ARUIData data = VerifyDataType(d);
 
-		// Starts looping at volume zero; Update raises it as the camera nears the target.
+		// Starts looping at volume zero; Update raises it as the camera nears the target. A sound
+		// from an earlier bind is stopped first.
+		if (termiteInfestationSound != null) termiteInfestationSound.Stop();
 		termiteInfestationSound = AudioManager.Instance.Play("Termites_marching", 0f, true);
 
 		target.gameObject.SetActive(true);

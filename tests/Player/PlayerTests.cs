@@ -63,6 +63,11 @@ namespace Tests.Player
             Assert.Equal(IdleUI.ScanState.hidden, idle.currentScanState);
             Until(() => idle.currentScanState == IdleUI.ScanState.idle, 2);
             Assert.Equal(ARChromeUI.ScanState.idle, chrome.currentScanState);
+
+            // A refresh binds the AR view again: its marching sound plays once.
+            Commands.Click("Refresh");
+            Until(() => idle.currentScanState == IdleUI.ScanState.hidden);
+            Assert.Single(Active<AudioManager>().GetComponents<AudioSource>(), s => s.isPlaying && s.clip.name == "Termites_marching");
         }
 
         [Fact]
