@@ -40,9 +40,9 @@ public class VideoUI : UI
 		GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
 		VideoAsset videoAsset = data.video;
 		
-		string path = videoAsset.GetPath();
+		string path = videoAsset != null ? videoAsset.GetPath() : null;
 		
-		if (videoAsset.PreviewImage != null && videoAsset.PreviewImage.Get() != null)
+		if (videoAsset != null && videoAsset.PreviewImage != null && videoAsset.PreviewImage.Get() != null)
 		{
 			// Preview image shown by the display until frames arrive.
 			avproGui._defaultTexture = videoAsset.PreviewImage.Get().GetTexture();
@@ -55,7 +55,8 @@ public class VideoUI : UI
 		);
 		
 		avproMovie.Control.SetLooping(false);
-		// Adds the listener on every DataBind, so binding twice makes each event handled twice.
+		// Removed first, so a UI bound again handles each event once.
+		avproMovie.Events.RemoveListener(OnMediaPlayerEvent);
 		avproMovie.Events.AddListener(OnMediaPlayerEvent);
 		        
 		// Stretches to fill the parent with zero offset and unit scale.

@@ -17,6 +17,7 @@ namespace RenderHeads.Media.AVProVideo
 
         readonly List<Action<MediaPlayer, EventType, ErrorCode>> m_Calls = new List<Action<MediaPlayer, EventType, ErrorCode>>();
         public void AddListener(Action<MediaPlayer, EventType, ErrorCode> call) { m_Calls.Add(call); }
+        public void RemoveListener(Action<MediaPlayer, EventType, ErrorCode> call) { m_Calls.Remove(call); }
         internal void Invoke(MediaPlayer mp, EventType et, ErrorCode ec) { foreach (var call in m_Calls.ToArray()) call(mp, et, ec); }
     }
 

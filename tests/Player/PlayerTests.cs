@@ -117,6 +117,15 @@ namespace Tests.Player
             Commands.Click("PlayVideo");
             Until(() => PageName(FlowLayers.Content) == "Floor Video" && Active<VideoUI>().Click != null);
             Active<MediaPlayer>().EndPlayback();
+            Until(() => PageName(FlowLayers.Content) == "Idle" && ActiveStateAnnouncer.instance.StateChanged != null);
+            // The second showing's end navigates once.
+            Assert.Equal(3, Log.ToString().Split("GA screen: Idle").Length - 1);
+
+            // With no video asset the page shows, and its click still leads back.
+            CE.Data.Delete(CE.Data.GetAllOfType<VideoAsset>().Single());
+            Commands.Click("PlayVideo");
+            Until(() => PageName(FlowLayers.Content) == "Floor Video" && Active<VideoUI>().Click != null);
+            Commands.Click("StopVideo");
             Until(() => PageName(FlowLayers.Content) == "Idle");
         }
 
