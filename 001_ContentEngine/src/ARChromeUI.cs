@@ -97,10 +97,11 @@ public class ARChromeUI : UI
             a.Init();
         }
 
-        // The handler is added to every button, but only the first arHotspotItems.Count buttons
-        // get data. Buttons beyond that have no hotspot item.
+        // The handler is added to every button, once even when bound again without Hide, but only
+        // the first arHotspotItems.Count buttons get data. Buttons beyond that have no hotspot item.
         for (int i = 0; i < butts.Count; i++)
         {
+            butts[i].Click -= HandleButtonClick;
             butts[i].Click += HandleButtonClick;
 
             if (i < data.arHotspotItems.Count)

@@ -64,10 +64,14 @@ namespace Tests.Player
             Until(() => idle.currentScanState == IdleUI.ScanState.idle, 2);
             Assert.Equal(ARChromeUI.ScanState.idle, chrome.currentScanState);
 
-            // A refresh binds the AR view again: its marching sound plays once.
+            // A refresh binds the AR view and the chrome again: the marching sound plays once, a hotspot button opens its page once.
             Commands.Click("Refresh");
             Until(() => idle.currentScanState == IdleUI.ScanState.hidden);
             Assert.Single(Active<AudioManager>().GetComponents<AudioSource>(), s => s.isPlaying && s.clip.name == "Termites_marching");
+            Commands.Click("HotspotButton0");
+            Until(() => PageName(FlowLayers.Popups) == "Hologram (Termite)");
+            Commands.Wait(0.5);
+            Assert.Equal(1, Log.ToString().Split("GA screen: Hologram (Termite)").Length - 1);
         }
 
         [Fact]
