@@ -125,9 +125,8 @@ public class AudioManager : BaseBehavior
 
         // The path is relative to a Resources folder, without file extension.
         var clip = Resources.Load(path) as AudioClip;
-        if (!AddClip(clip))
+        if (clip == null || !AddClip(clip))
         {
-            clip.UnloadAudioData();
             return false;
         }
         else
