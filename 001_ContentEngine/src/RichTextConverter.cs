@@ -20,7 +20,7 @@ public class RichTextConverter
         StringBuilder sb = new StringBuilder();
         int indentWidth = 5;
         int listDepth = 0;
-        // Without a single '<' the input comes back unchanged, and any text before the first tag
+        // Without a single tag the input comes back unchanged, and any text before the first tag
         // is copied as is.
         int tagStartIndex = GetTagStartIndex(value, 0);
         if (tagStartIndex == -1)
@@ -90,6 +90,7 @@ public class RichTextConverter
                     case "/ul":
                         listDepth--;
                         sb.AppendLine($"</indent type=\"{cleanTag}\">");
+                        sb.Append(contentInsideTag);
                         lists.RemoveAt(lists.Count - 1);
                         break;
                     case "li":
@@ -150,6 +151,7 @@ public class RichTextConverter
                         else
                         {
                             sb.AppendLine($"</indent type=\"{cleanTag}\">");
+                            sb.Append(contentInsideTag);
                         }
                         break;
                 }
@@ -171,7 +173,9 @@ public class RichTextConverter
 
     private static int GetTagStartIndex(string value, int index)
     {
-        return value.IndexOf("<", index);
+        // A '<' with no '>' after it is text, not the start of a tag.
+        int tagStartIndex = value.IndexOf("<", index);
+        return tagStartIndex >= 0 && value.IndexOf(">", tagStartIndex) >= 0 ? tagStartIndex : -1;
     }
 
     private enum ListType

@@ -23,6 +23,9 @@ namespace Tests.App
                 + "2.<indent=10em type=\"li\">two\n<indent=10em type=\"ul\">•<indent=15em type=\"li\">sub</indent type=\"/li\"></indent type=\"/ul\">\n"
                 + "</indent type=\"/li\"></indent type=\"/ol\">\n</indent type=\"/p\">\n",
                 RichTextConverter.HTMLToTextMeshPro("<p>Steps<ol><li>one</li><li>two<ul><li>sub</li></ul></li></ol></p>"));
+            Assert.Equal("<indent=0.01em type=\"p\">One</indent type=\"/p\">\nTwo<indent=5em type=\"ul\">•<indent=10em type=\"li\">a</indent type=\"/li\">"
+                + "</indent type=\"/ul\">\nThree<i>x</i> if 1 < 2",
+                RichTextConverter.HTMLToTextMeshPro("<p>One</p>Two<ul><li>a</li></ul>Three<em>x</em> if 1 < 2"));
         }
 
         [Fact]
