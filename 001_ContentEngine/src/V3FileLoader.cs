@@ -295,15 +295,15 @@ public class V3FileLoader
 			
 			if (xmlDocument.FirstChild.NodeType != XmlNodeType.XmlDeclaration) // IF NO XML DECLARATION, PREPEND ONE (BELIEVING IT TO BE THE DEFAULT ENCODING)
 			{
-				encoding = Encoding.ASCII;
-				xmlDocument.PrependChild(xmlDocument.CreateXmlDeclaration("1.0", "UTF-16", "false"));
+				encoding = Encoding.Unicode;
+				xmlDocument.PrependChild(xmlDocument.CreateXmlDeclaration("1.0", "UTF-16", "no"));
 			}
 			else // IF XML DECLARATION EXISTS, TAKE THE ENCODING FROM THERE (BECAUSE WHY NOT)
 			{
 				XmlDeclaration xmlDeclaration = xmlDocument.FirstChild as XmlDeclaration;
 				
-				// Any other declared encoding leaves encoding null, and SaveFile then writes
-				// ASCII.
+				// Any other declared encoding is looked up by its name; none declared is UTF-8, as
+				// in XML.
 				switch (xmlDeclaration.Encoding.ToUpper())
 				{
 				case "UTF-16":
@@ -318,11 +318,14 @@ public class V3FileLoader
 				case "UTF-7":
 					encoding = Encoding.UTF7;
 					break;
+				default:
+					encoding = xmlDeclaration.Encoding == "" ? Encoding.UTF8 : Encoding.GetEncoding(xmlDeclaration.Encoding);
+					break;
 				}
 			}
 		}
 		
-		SaveFile(resourcePath, "xml", xmlNode.InnerXml, encoding);
+		SaveFile(resourcePath, "xml", xmlNode.OuterXml, encoding);
 	}
 
     public static void SaveFile(string resourcePath, string fileExtension, string data, System.Text.Encoding encoding = null)

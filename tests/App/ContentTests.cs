@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Xml;
 using UnityEngine;
 using Xunit;
 
@@ -58,11 +59,19 @@ namespace Tests.App
         }
 
         [Fact]
-        public void V3FileLoader_ReadsXmlFromResourcesAndFindsNothingWithoutAnExtension()
+        public void V3FileLoader_ReadsXmlFromResourcesSavesItAndFindsNothingWithoutAnExtension()
         {
             var name = "v3fl-" + Guid.NewGuid().ToString("N");
             Host.AddResource(name, new TextAsset("<hotspots count=\"2\"/>"));
             Assert.Equal("2", V3FileLoader.LoadXml(name).DocumentElement.GetAttribute("count"));
+            var doc = new XmlDocument();
+            doc.LoadXml("<hotspots title=\"Café\"/>");
+            V3FileLoader.SaveXml(name, doc);
+            Assert.Equal("Café", V3FileLoader.LoadXml(name).DocumentElement.GetAttribute("title"));
+            doc.LoadXml("<?xml version=\"1.0\"?><list><hotspots title=\"Termitière\"/></list>");
+            V3FileLoader.SaveXml(name, doc.DocumentElement.FirstChild);
+            Assert.Equal("Termitière", V3FileLoader.LoadXml(name).DocumentElement.GetAttribute("title"));
+            V3FileLoader.DeleteOrRevertFile(name, "xml");
             Assert.Null(V3FileLoader.LoadText(name, null));
             Assert.Equal("a/b.c", V3FileLoader.GetResourcePathFromFilePath("a/b.c.xml"));
             Assert.Equal("readme", V3FileLoader.GetFileExtensionFromFilePath("readme"));
