@@ -116,5 +116,11 @@ namespace Tests.App
             Assert.False(audio.AddClip("Audio/hum"));
             Assert.Equal(AudioDataLoadState.Loaded, hum.clip.loadState);
         }
+
+        [Fact]
+        public void ObjectUtility_ReflectsAnObjectWithAnIndexerToItsOtherProperties()
+        {
+            Assert.Contains("Count: 2", PELVENIX.ObjectUtility.ReflectToString(new System.Collections.Generic.List<int> { 1, 2 }));
+        }
     }
 }

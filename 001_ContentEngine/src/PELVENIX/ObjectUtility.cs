@@ -17,20 +17,20 @@ namespace PELVENIX
 		{
 			StringBuilder builder = new StringBuilder();
 			var fArray = obj.GetType().GetFields();
-			var pArray = obj.GetType().GetProperties();
+			// Indexers are left out: they have no value without an index.
+			var pArray = System.Array.FindAll(obj.GetType().GetProperties(), p => p.GetIndexParameters().Length == 0);
 		
 			for (int i = 0; i < fArray.Length; i++) {
 				var f = fArray[i];
 				builder.Append(f.Name + ": " + f.GetValue(obj));
 				
-				if (i != fArray.Length - 1) {
+				if (i != fArray.Length - 1 || pArray.Length > 0) {
 					builder.Append('\n');
 				}
 			}
 
 			for (int i = 0; i < pArray.Length; i++) {
 				var p = pArray[i];
-				// An indexed property would throw here, since no index arguments are passed.
 				builder.Append(p.Name + ": " + p.GetValue(obj, null));
 
 				if (i != pArray.Length - 1) {
