@@ -150,9 +150,8 @@ public class NavigationHistory {
 			result = this.stacks[layer].BackItem;
 		}else{
 			FlowLayers newestLayer = this.GetLayerWithNewestBackItem();
-			// When no layer has a back item, this falls back to Content. If Content has no stack,
-			// the indexer throws KeyNotFoundException.
-			result = this.stacks[newestLayer].BackItem;
+			// When no layer has a back item, this falls back to Content, which may have no stack.
+			result = this.stacks.ContainsKey(newestLayer) ? this.stacks[newestLayer].BackItem : null;
 		}
 		
 		return result != null ? result.page : null;
@@ -225,7 +224,7 @@ public class NavigationHistory {
 			result = this.stacks[layer].ForwardItem;
 		}else{
 			FlowLayers oldestLayer = this.GetLayerWithOldestForwardItem();
-			result = this.stacks[oldestLayer].ForwardItem;
+			result = this.stacks.ContainsKey(oldestLayer) ? this.stacks[oldestLayer].ForwardItem : null;
 		}
 		
 		return result != null ? result.page : null;
@@ -297,9 +296,9 @@ public class NavigationHistory {
 				for(int i = stack.items.Count - 1; i >= 0; i--) {
 					var item = stack.items[i];
 					if(item.navTime < earliest) {
-						// The stack's last item is already current at the top, so it is not
-						// rewound or reported.
-						if(i == stack.items.Count - 1) continue;
+						// When even the stack's last item is older, the whole stack is valid, so
+						// it is not rewound or reported.
+						if(i == stack.items.Count - 1) break;
 						stack.RewindTo(item);
 						skipped.Add(item.page);
 						break;

@@ -53,6 +53,8 @@ namespace Tests.App
         public void NavigationHistory_GoesBackForwardAndBackToPerLayerAndDropsForwardItemsOnANewPage()
         {
             var history = new NavigationHistory(20);
+            Assert.Null(history.GetNavigateBackTarget());
+            Assert.Null(history.GetNavigateForwardTarget());
             NavigationPage a = Page("A"), b = Page("B"), c = Page("C"), d = Page("D"), pop = Page("Pop");
             foreach (var p in new[] { a, b, c }) history.RecordNavigate(p, null, FlowLayers.Content);
             history.RecordNavigate(pop, null, FlowLayers.Popups);
@@ -86,6 +88,25 @@ namespace Tests.App
             history.RecordNavigate(Page("P2"), null, FlowLayers.Popups);
             Assert.Equal("P1", history.GetNavigateBackTarget().Name);
             Assert.Equal("P1", history.NavigateBack().page.Name);
+        }
+
+        [Fact]
+        public void NavigationHistory_RepairRewindsOnlyTheLayersWithPagesFromTheFirstOneGoneOn()
+        {
+            using var e = new TestEngine();
+            var history = new NavigationHistory(20);
+            NavigationPage idle = Page("IdlePage"), video = Page("VideoPage"), panel = Page("ControlPanelPage");
+            history.RecordNavigate(idle, null, FlowLayers.Content);
+            history.RecordNavigate(video, null, FlowLayers.Content);
+            Thread.Sleep(2);
+            history.RecordNavigate(panel, null, FlowLayers.Modals);
+            Thread.Sleep(2);
+            history.RecordNavigate(Page("Gone"), null, FlowLayers.Modals);
+
+            Assert.Equal(new[] { panel }, history.Repair(new NavigationMap(e.Repo)));
+            Assert.False(history.CanGoForward());
+            Assert.False(history.CanGoBack(FlowLayers.Modals));
+            Assert.Same(idle, history.GetNavigateBackTarget(FlowLayers.Content));
         }
     }
 }
