@@ -300,8 +300,9 @@ public class Shell : BaseBehavior {
 	// Use this for initialization
 	protected void Start () {
 		Debug.Log("Starting shell");
-		// Continues only when no instance is cached, and otherwise destroys this object.
-		if(_instance == null) {
+		// Continues only when no other instance is cached, and otherwise destroys this object.
+		if(_instance == null || _instance == this) {
+			_instance = this;
 			StartCoroutine(DoLoadShell());
 		} else {
 			DestroyImmediate(gameObject);

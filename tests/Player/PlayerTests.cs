@@ -34,6 +34,13 @@ namespace Tests.Player
             Assert.Equal("Idle", PageName(FlowLayers.Content));
             Assert.Equal(new[] { "Worker termite", "The mound", "" }, Enumerable.Range(0, 3).Select(i => Find<SimpleButton>("HotspotButton" + i).text.text));
             Assert.Contains("GA event: startup / startup / appInitialized / 0", Log.ToString());
+
+            // A shell looked up before it starts still loads the app.
+            Host.Quit();
+            Host.Reset();
+            Scene.Load(Data, Streaming, false);
+            Assert.NotNull(Shell.Instance);
+            Until(() => App != null && App.ActivePages.Length > 0);
         }
 
         [Fact]
