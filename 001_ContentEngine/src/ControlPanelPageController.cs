@@ -76,7 +76,7 @@ public class ControlPanelPageController : PageController
 	private void ControlPanelPageController_OnWillAppear()
 	{
 		var data = ContentEngine.App.CE.Data as ISyncable;
-		if(!data.IsSyncActive)
+		if(data == null || !data.IsSyncActive)
 		{
 			DateTime? lastSyncTime = AppLocalData.Get().LastSyncTime;
 			if(lastSyncTime != null)

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using ContentEngine.App;
+using ContentEngine.Core;
 using ContentEngine.Core.Assets;
 using ContentEngine.Core.Interfaces;
 using ContentEngine.Services.Events;
@@ -212,6 +213,15 @@ namespace Tests.Player
             Commands.Wait(0.3);
             Assert.Equal("Just now", panel.lastUpdated.text);
             Assert.Equal(0f, panel.syncImage.color.a);
+
+            // The time since the last sync shows with a content repo that does not sync too.
+            var repo = CE.Data;
+            CE.Data = new BasicContentEngine();
+            AppLocalData.Get().LastSyncTime = DateTime.Now.AddHours(-3);
+            Commands.Key(KeyCode.Escape);
+            Commands.Wait(Commands.Frame);
+            Assert.Equal("3 hours ago", panel.lastUpdated.text);
+            CE.Data = repo;
 
             Assert.True(Commands.Click("Settings"));
             Assert.True(panel.settingsPanel.activeSelf && !panel.generalPanel.activeSelf);
