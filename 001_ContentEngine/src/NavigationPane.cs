@@ -53,7 +53,7 @@ public class NavigationPane : MonoBehaviour {
 		if(c != null) {
 			app = c.CurrentApp;
 		}
-		if(app != null) {
+		if(c != null) {
 			Shell.ThreadScheduler.ScheduleCoroutine(DoInit());
 		}
 	}

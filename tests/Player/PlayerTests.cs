@@ -264,6 +264,14 @@ namespace Tests.Player
             Assert.True(app == null && canvas == null);
             Assert.Equal("Idle", PageName(FlowLayers.Content));
             Assert.Equal(2, Active<AppContainer>().GetComponentsInChildren<Canvas>().Length);
+
+            // A pane in a container that gets its app only later sets itself up then.
+            var container = new GameObject("Later").AddComponent<AppContainer>();
+            var later = UnityEngine.Object.Instantiate(Active<NavigationPane>());
+            later.transform.SetParent(container.transform, false);
+            Commands.Wait(Commands.Frame);
+            container.AttachApp(App);
+            Until(() => later.pagesToNodes != null, 1);
         }
 
         [Fact]
