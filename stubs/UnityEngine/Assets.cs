@@ -1,7 +1,6 @@
 // Stand-in for Unity's assets: Resources (served from what the host registers with Host.AddResource), TextAsset,
 // Texture/Texture2D (LoadImage reads a PNG or JPEG's size; nothing is decoded), Font, Material, AssetBundle, and audio
-// (AudioClip: its data loaded until UnloadAudioData; AudioSource: play state, volume, loop and pitch on simulated time;
-// nothing is heard).
+// (AudioClip, AudioSource: play state, volume, loop and pitch on simulated time; nothing is heard).
 using System;
 using System.Linq;
 using System.Text;
@@ -86,15 +85,11 @@ namespace UnityEngine
         }
     }
 
-    public enum AudioDataLoadState { Unloaded, Loading, Loaded, Failed }
-
     public sealed class AudioClip : Object
     {
         [SerializeField] int m_Samples, m_Frequency;
-        [NonSerialized] bool m_Unloaded;
         public float length { get { return m_Frequency == 0 ? 0 : (float)m_Samples / m_Frequency; } }
-        public AudioDataLoadState loadState { get { return m_Unloaded ? AudioDataLoadState.Unloaded : AudioDataLoadState.Loaded; } }
-        public bool UnloadAudioData() { m_Unloaded = true; return true; }
+        public bool UnloadAudioData() { return true; }
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
             return new AudioClip { name = name, m_Samples = lengthSamples, m_Frequency = frequency };

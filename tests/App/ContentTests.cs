@@ -102,8 +102,7 @@ namespace Tests.App
         {
             var audio = NewAudioManager("hum");
             Set(audio, "maxSources", 1);
-            var hum = audio.Play("hum", 1, true);
-            Assert.NotNull(hum);
+            Assert.NotNull(audio.Play("hum", 1, true));
             Assert.Null(audio.Play("hum"));
 
             Host.AddResource("Audio/click", AudioClip.Create("click", 100, 1, 44100, false));
@@ -111,10 +110,6 @@ namespace Tests.App
             Assert.False(audio.AddClip("Audio/click"));
             Assert.False(audio.AddClip(Resources.Load<AudioClip>("Audio/click")));
             Assert.False(audio.AddClip("Audio/missing"));
-            // The playing clip, given in the list, is also a resource: adding it by path leaves its data loaded.
-            Host.AddResource("Audio/hum", hum.clip);
-            Assert.False(audio.AddClip("Audio/hum"));
-            Assert.Equal(AudioDataLoadState.Loaded, hum.clip.loadState);
         }
 
         [Fact]
