@@ -52,8 +52,6 @@ public class NavigationPane : MonoBehaviour {
 		}
 		if(c != null) {
 			app = c.CurrentApp;
-		}
-		if(c != null) {
 			Shell.ThreadScheduler.ScheduleCoroutine(DoInit());
 		}
 	}
