@@ -140,16 +140,17 @@ namespace ContentEngine.JsonNetHelpers
             {
                 if (_serializer == null)
                 {
-                    _serializer = new JsonSerializer();
-                    _serializer.NullValueHandling = settings.NullValueHandling;
-                    _serializer.ObjectCreationHandling = settings.ObjectCreationHandling;
-                    _serializer.TypeNameHandling = settings.TypeNameHandling;
-                    _serializer.DefaultValueHandling = settings.DefaultValueHandling;
-                    _serializer.ReferenceLoopHandling = settings.ReferenceLoopHandling;
-                    _serializer.Binder = settings.Binder;
+                    var serializer = new JsonSerializer();
+                    serializer.NullValueHandling = settings.NullValueHandling;
+                    serializer.ObjectCreationHandling = settings.ObjectCreationHandling;
+                    serializer.TypeNameHandling = settings.TypeNameHandling;
+                    serializer.DefaultValueHandling = settings.DefaultValueHandling;
+                    serializer.ReferenceLoopHandling = settings.ReferenceLoopHandling;
+                    serializer.Binder = settings.Binder;
                     for (int i = 0;i<settings.Converters.Count;i++){
-                        _serializer.Converters.Add(settings.Converters[i]);
+                        serializer.Converters.Add(settings.Converters[i]);
                     }
+                    _serializer = serializer;
                 }
                 return _serializer;
             }

@@ -134,6 +134,7 @@ SslPolicyErrors sslPolicyErrors)
             catch (Exception ex)
             {
                 Log.Write(ex.Message, Core.Log.Level.VERBOSE);
+                rs.ResponseStream.Close();
                 // A failed read or write ends the request with what was received so far.
                 if (!finished)
                 {
