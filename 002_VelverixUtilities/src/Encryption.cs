@@ -29,13 +29,13 @@ namespace Velverix.Utilities
             var vsize  = 0;
             if(!UnscrambleDataSize(encryptionData.netSize,  out ksize)) { throw new UnityException("(Velverix) Failed to encrypt (#1)..."); }
             if(!UnscrambleDataSize(encryptionData.fallSize, out vsize)) { throw new UnityException("(Velverix) Failed to encrypt (#2)..."); }
-            if(!UnscrableData(encryptionData.net,  ksize, out key)) { throw new UnityException("(Velverix) Failed to encrypt (#3)..."); }
-            if(!UnscrableData(encryptionData.fall, vsize, out iv))  { throw new UnityException("(Velverix) Failed to encrypt (#4)..."); }
+            if(!UnscrambleData(encryptionData.net,  ksize, out key)) { throw new UnityException("(Velverix) Failed to encrypt (#3)..."); }
+            if(!UnscrambleData(encryptionData.fall, vsize, out iv))  { throw new UnityException("(Velverix) Failed to encrypt (#4)..."); }
             var encryptedData = "";
             if(!Encrypt(dataToEncrypt, key, iv, out encryptedData)) { throw new UnityException("(Velverix) Failed to encrypt (#5)..."); }
             return encryptedData;
         }
-        static bool Encrypt(string data, byte[] key, byte[] iv, out string encrypedData)
+        static bool Encrypt(string data, byte[] key, byte[] iv, out string encryptedData)
         {
             var symmetricAlgorithm = GetCipher(key, iv);
             var memoryStream       = new MemoryStream();
@@ -48,7 +48,7 @@ namespace Velverix.Utilities
             streamWriter.Write(data);
             streamWriter.Flush();
             cryptoStream.FlushFinalBlock();
-            encrypedData = Convert.ToBase64String(memoryStream.ToArray());
+            encryptedData = Convert.ToBase64String(memoryStream.ToArray());
             memoryStream.Close();
             return true;
         }
@@ -62,13 +62,13 @@ namespace Velverix.Utilities
             var vsize  = 0;
             if(!UnscrambleDataSize(encryptionData.netSize,  out ksize)) { throw new UnityException("(Velverix) Failed to decrypt (#1)..."); }
             if(!UnscrambleDataSize(encryptionData.fallSize, out vsize)) { throw new UnityException("(Velverix) Failed to decrypt (#2)..."); }
-            if(!UnscrableData(encryptionData.net,  ksize, out key)) { throw new UnityException("(Velverix) Failed to decrypt (#3)..."); }
-            if(!UnscrableData(encryptionData.fall, vsize, out iv))  { throw new UnityException("(Velverix) Failed to decrypt (#4)..."); }
+            if(!UnscrambleData(encryptionData.net,  ksize, out key)) { throw new UnityException("(Velverix) Failed to decrypt (#3)..."); }
+            if(!UnscrambleData(encryptionData.fall, vsize, out iv))  { throw new UnityException("(Velverix) Failed to decrypt (#4)..."); }
             var decryptedData = "";
             if(!Decrypt(encryptedData, key, iv, out decryptedData)) { throw new UnityException("(Velverix) Failed to decrypt (#5)..."); }
             return decryptedData;
         }
-        static bool Decrypt(string data, byte[] key, byte[] iv, out string decrypedData)
+        static bool Decrypt(string data, byte[] key, byte[] iv, out string decryptedData)
         {
             var symmetricAlgorithm = GetCipher(key, iv);
               var dataByteArray      = Convert.FromBase64String(data);
@@ -86,7 +86,7 @@ namespace Velverix.Utilities
                       break;
                   }
               }
-              decrypedData = Encoding.UTF8.GetString(plaintext);
+              decryptedData = Encoding.UTF8.GetString(plaintext);
               return true;
         }
 
@@ -129,7 +129,7 @@ namespace Velverix.Utilities
             }
             return byteArray;
         }
-        static bool UnscrableData(byte[] data, int size, out byte[] openData)
+        static bool UnscrambleData(byte[] data, int size, out byte[] openData)
         {
             openData = new byte[size];
             var dataIndex  = 0;
