@@ -66,8 +66,7 @@ public class NavigationHistory {
 
 		public NavigationHistoryItem NavigateBackTo(NavigationPage page) {
 			if(this.CanGoBackTo(page)) {
-				int index = this.items.IndexOf(this.GetBackToItem(page));
-				this.currentIndex = index;
+				this.currentIndex = this.items.IndexOf(this.GetBackToItem(page));
 				return this.items[this.currentIndex];
 			}
 			return null;
@@ -236,19 +235,18 @@ public class NavigationHistory {
 			return this.stacks[layer].NavigateForward();
 		}
 
-		FlowLayers newestLayer = this.GetLayerWithOldestForwardItem();
-		return this.NavigateForward(newestLayer);
+		return this.NavigateForward(this.GetLayerWithOldestForwardItem());
 	}
 
 	public FlowLayers GetLayerWithOldestForwardItem() {
 		var layerType = FlowLayers.Content;
 		// Starts at the current time, so any recorded forward item is older and gets picked.
-		var newest = DateTime.Now;
+		var oldest = DateTime.Now;
 		foreach(var kv in stacks) {
 			var forwardItem = kv.Value.ForwardItem;
 			if(forwardItem != null) {
-				if(forwardItem.navTime.Ticks < newest.Ticks) {
-					newest = forwardItem.navTime;
+				if(forwardItem.navTime.Ticks < oldest.Ticks) {
+					oldest = forwardItem.navTime;
 					layerType = kv.Key;
 				}
 			}
@@ -277,8 +275,7 @@ public class NavigationHistory {
 			var stack = kv.Value;
 			for(int i = 0; i < stack.items.Count; i++) {
 				var item = stack.items[i];
-				var pg = map.Get(item.page.Request);
-				if(pg == null) {
+				if(map.Get(item.page.Request) == null) {
 					needRepair = true;
 					if(item.navTime < earliest) {
 						earliest = item.navTime;
