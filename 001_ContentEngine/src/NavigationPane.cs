@@ -80,8 +80,7 @@ public class NavigationPane : MonoBehaviour {
 	}
 
 	void RefreshList() {
-		ObservableList<TreeNode<TreeViewItem>> Nodes = GenerateTreeNodes(app);
-		treeView.Nodes = Nodes;
+		treeView.Nodes = GenerateTreeNodes(app);
 		treeView.Refresh();
 		treeView.SelectedNodes.Clear();
 		foreach(KeyValuePair<FlowLayers, string> kvp in selectedItems) {
