@@ -83,8 +83,7 @@ public class NodeGenerator : AnimationBase2
         // This component is read from the target, not from the new marker.
         SimpleNormalizedScreenPosition snsp = target.GetComponent<SimpleNormalizedScreenPosition>();
         SimpleFollowObjectIn3DSpace sfoi3ds = newNodeGO.GetComponent<SimpleFollowObjectIn3DSpace>();
-        Node newNode = new Node(target, newEna, snsp, sfoi3ds);
-        nodes.Add(newNode);
+        nodes.Add(new Node(target, newEna, snsp, sfoi3ds));
         // SetParent keeps world values by default, so the scale and position are reset to local
         // defaults afterwards.
         newNodeGO.transform.SetParent(this.transform);
