@@ -270,8 +270,7 @@ public class PointGraphAnimation : AnimationBase2
 
             // Rescales the clock so the offset stays continuous. An offset of 0.3 at speed 0.2
             // (clock 1.5) switched to 0.05 gives clock 6, so the offset stays at 0.3.
-            var all = (previousSpeed * previousTime) / newSpeed;
-            yellowHazeUVOffsetClock = all;
+            yellowHazeUVOffsetClock = (previousSpeed * previousTime) / newSpeed;
             yellowHazeUVOffsetSpeed = newSpeed;
         }
     }
