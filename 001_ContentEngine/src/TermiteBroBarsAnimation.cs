@@ -94,11 +94,10 @@ public class TermiteBroBarsAnimation : AnimationBase2 {
 	{
 		// Each bar waits 0.9 to 3 s, then fills to a random level over 0.2 to 0.4 s, and repeats
 		// until Kill.
-		Tweener t = icon.Fill(Random.Range(randFillRange.x, randFillRange.y), Random.Range(randTimeRange.x, randTimeRange.y)).SetDelay(Random.Range(randDelayRange.x, randDelayRange.y)).OnComplete(()=>
+		return icon.Fill(Random.Range(randFillRange.x, randFillRange.y), Random.Range(randTimeRange.x, randTimeRange.y)).SetDelay(Random.Range(randDelayRange.x, randDelayRange.y)).OnComplete(()=>
         {
 			DoRandomFillLoop(icon);
         });
-		return t;
 	}
 
 	public override void Init ()
