@@ -41,15 +41,15 @@ public class SimpleLineConnectingTwoImages : AnimationBase2
 	// Update is called once per frame
 	void Update ()
 	{
-		Vector2 originNormalizedPixelPos = RectTransformUtility.WorldToScreenPoint(cam, a.transform.position);
+		Vector2 originScreenPixelPos = RectTransformUtility.WorldToScreenPoint(cam, a.transform.position);
 		// Divides by screen size to get 0..1, and flips y so 0 is the top edge.
-		Vector2 originScreenPixelPos = new Vector2(originNormalizedPixelPos.x / Screen.width, 1 - originNormalizedPixelPos.y / Screen.height);
+		Vector2 originNormalizedPos = new Vector2(originScreenPixelPos.x / Screen.width, 1 - originScreenPixelPos.y / Screen.height);
 		// Scales back up by screen size over canvas.scaleFactor, so the length is in canvas units
 		// rather than device pixels.
-		Vector2 originCanvasPixelPos = new Vector2(Screen.width / canvas.scaleFactor * originScreenPixelPos.x, Screen.height / canvas.scaleFactor * originScreenPixelPos.y);
-		Vector2 destinationNormalizedPixelPos = RectTransformUtility.WorldToScreenPoint(cam, b.transform.position);
-		Vector2 destinationScreenPixelPos = new Vector2(destinationNormalizedPixelPos.x / Screen.width, 1 - destinationNormalizedPixelPos.y / Screen.height);
-		Vector2 destinationCanvasPixelPos = new Vector2(Screen.width / canvas.scaleFactor * destinationScreenPixelPos.x, Screen.height / canvas.scaleFactor * destinationScreenPixelPos.y);
+		Vector2 originCanvasPixelPos = new Vector2(Screen.width / canvas.scaleFactor * originNormalizedPos.x, Screen.height / canvas.scaleFactor * originNormalizedPos.y);
+		Vector2 destinationScreenPixelPos = RectTransformUtility.WorldToScreenPoint(cam, b.transform.position);
+		Vector2 destinationNormalizedPos = new Vector2(destinationScreenPixelPos.x / Screen.width, 1 - destinationScreenPixelPos.y / Screen.height);
+		Vector2 destinationCanvasPixelPos = new Vector2(Screen.width / canvas.scaleFactor * destinationNormalizedPos.x, Screen.height / canvas.scaleFactor * destinationNormalizedPos.y);
 		Vector2 delta = new Vector2(destinationCanvasPixelPos.x - originCanvasPixelPos.x, destinationCanvasPixelPos.y - originCanvasPixelPos.y);
 		// The angle is negated below because y was flipped above, turning an upward screen
 		// direction into a negative delta.y.
