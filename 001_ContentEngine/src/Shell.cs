@@ -57,8 +57,7 @@ public class Shell : BaseBehavior {
 			if(_defaultAppConfig == null) {
 				System.Type configType = DefaultAppPrefab.GetComponent<V3App>().GetConfigType();
 				string path = "/config/App_config.json";
-				bool exists = UnifiedIO.File.Exists(path);
-				if(exists) { //load file
+				if(UnifiedIO.File.Exists(path)) { //load file
 					_defaultAppConfig = (AppConfigBase)JsonConvert.DeserializeObject(UnifiedIO.File.ReadText(path), configType);
 				} else { //create config from prefab
 					_defaultAppConfig = (AppConfigBase)System.Activator.CreateInstance(configType);
@@ -121,7 +120,7 @@ public class Shell : BaseBehavior {
 	private IEnumerator DoLoadApp(AppContainer c) {
 		GameObject appPrefab = c.V3AppPrefab;
 		if(appPrefab != null) {
-			GameObject appGO = (GameObject)GameObject.Instantiate(appPrefab);
+			GameObject appGO = GameObject.Instantiate(appPrefab);
 			V3App app = appGO.GetComponent <V3App>();
 			app.googleAnalytics = googleAnalytics;
 			Apps[c] = app; //id by container
@@ -268,8 +267,7 @@ public class Shell : BaseBehavior {
 		// Apps load even when the manifest could not be read.
 		RefreshContainers();
 		for(int i = 0; i < appContainers.Length; i++) {
-			AppContainer c = appContainers[i];
-			LoadApp(c);
+			LoadApp(appContainers[i]);
 		}
 		yield break;
 
