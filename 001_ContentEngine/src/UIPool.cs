@@ -96,7 +96,7 @@ public class UIPool : MonoBehaviour {
         GameObject resourcePrefab = (GameObject)Resources.Load(appID + "/" + uiID, typeof(GameObject));
         if(resourcePrefab != null)
         {
-            GameObject uiObject = (GameObject)Instantiate(resourcePrefab);
+            GameObject uiObject = Instantiate(resourcePrefab);
             if(uiObject != null)
             {
                 uiObject.SetActive(false);
@@ -142,7 +142,6 @@ public class UIPool : MonoBehaviour {
     private T Load<T>(string uiID, bool putInPool = false) where T : MonoBehaviour
     {
         GameObject uiObject = Load(uiID, putInPool);
-        T toRet = uiObject.GetComponent<T>();
-        return toRet;
+        return uiObject.GetComponent<T>();
     }
 }
