@@ -157,8 +157,7 @@ public class V3FileLoader
 		case FileSearchResultCode.PersistentData:
 			Debug.Log(result.resourcePath);
 			byte[] data = File.ReadAllBytes(result.resourcePath);
-			AssetBundle assetBundle = AssetBundle.LoadFromMemory(data);
-			return (assetBundle);
+			return (AssetBundle.LoadFromMemory(data));
 		case FileSearchResultCode.Resources:
 			return (Resources.Load(resourcePath) as AssetBundle);
 		default:
@@ -367,8 +366,7 @@ public class V3FileLoader
 	/// </summary>
 	public static void DeleteOrRevertFile(string resourcePath, string fileExtension)
 	{
-		FileSearchResult result = SearchForFile(resourcePath, fileExtension);
-		DeleteOrRevertFile(result);
+		DeleteOrRevertFile(SearchForFile(resourcePath, fileExtension));
 	}
 
 	public static void DeleteOrRevertPersistentDataFolder(string directoryName)
