@@ -57,9 +57,9 @@ public class VideoPageController : PageController
     /// A false event value is treated as the end of the video and leads back to the idle page, just
     /// like a button click.
     /// </summary>
-    private void VideoPageController_OnVideoEvent(bool obj)
+    private void VideoPageController_OnVideoEvent(bool isPlaying)
     {
-        if (!obj)
+        if (!isPlaying)
         {
             HandleVideoUIButtonClick();
         }
@@ -67,8 +67,7 @@ public class VideoPageController : PageController
 
     public void HandleVideoUIButtonClick()
     {
-        PageRequest request = new PageRequest("IdlePage", null);
-        App.Navigate(request);
+        App.Navigate(new PageRequest("IdlePage", null));
     }
 
     public override System.Type ContentType()
