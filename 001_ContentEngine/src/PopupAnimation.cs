@@ -191,9 +191,9 @@ public class PopupAnimation : AnimationBase2 {
   /// text changes smoothly.
   /// </summary>
   void Update() {
-    Vector2 titlePad = titleText.bounds.size;
+    Vector2 titleSize = titleText.bounds.size;
     Vector2 barSize = new Vector2(barImage.rectTransform.sizeDelta.x, barImage.rectTransform.sizeDelta.y);
-    barImage.rectTransform.sizeDelta = new Vector2(Mathf.Lerp(barSize.x, titlePad.x, 0.2f), barSize.y);   
+    barImage.rectTransform.sizeDelta = new Vector2(Mathf.Lerp(barSize.x, titleSize.x, 0.2f), barSize.y);   
   }
 
 
