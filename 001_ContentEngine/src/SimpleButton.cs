@@ -13,7 +13,7 @@ using TMPro;
 public class SimpleButton : MonoBehaviour, IPointerDownHandler {
 
 
-  public delegate void ClickHandler(SimpleButton hotspotItem);
+  public delegate void ClickHandler(SimpleButton button);
   public event ClickHandler Click;
 
   public bool clickable = true;
