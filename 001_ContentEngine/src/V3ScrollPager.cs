@@ -124,7 +124,7 @@ public class V3ScrollPager : MonoBehaviour
         currentPageIndex = newIndex;
     }
 
-    // Assign an indicator to be the selected state of the indicator.
+    // Assign an indicator to be the disabled (not selected) state.
     private void DisableIndicator(PELVENIX.V3Button indicator, bool immediate = false)
     {
         indicator.MultiplyButtonColor(indicator.colors.disabledColor, immediate);
