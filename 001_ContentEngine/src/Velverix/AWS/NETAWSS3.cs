@@ -509,9 +509,9 @@ namespace Velverix.AWS
 
                     if (response != null)
                     {
-                        foreach (S3Object bucket in response.S3Objects)
+                        foreach (S3Object s3Object in response.S3Objects)
                         {
-                            listOfObjectKeys.Add(bucket.Key);
+                            listOfObjectKeys.Add(s3Object.Key);
                         }
                     }
 
