@@ -424,11 +424,11 @@ namespace Velverix.AWS
             {
                 // The caller's handler is wrapped so that a null handler is never invoked; the
                 // service always receives a non-null delegate.
-                m_amazonS3Service.UploadStream(bucketName, stream, key, cannedACL, new S3UploadEventHandler((success, downloadKey) =>
+                m_amazonS3Service.UploadStream(bucketName, stream, key, cannedACL, new S3UploadEventHandler((success, uploadKey) =>
                 {
                     if (onUploadHandler != null)
                     {
-                        onUploadHandler(success, downloadKey);
+                        onUploadHandler(success, uploadKey);
                     }
                 }));
             }
@@ -470,11 +470,11 @@ namespace Velverix.AWS
         {
             if (CurrentState == EAmazonS3State.ReadyToUse)
             {
-                m_amazonS3Service.UploadFile(bucketName, filePath, key, cannedACL, new S3UploadEventHandler((success, downloadKey) =>
+                m_amazonS3Service.UploadFile(bucketName, filePath, key, cannedACL, new S3UploadEventHandler((success, uploadKey) =>
                 {
                     if(onUploadHandler != null)
                     {
-                        onUploadHandler(success, downloadKey);
+                        onUploadHandler(success, uploadKey);
                     }
                 }));
             }
@@ -517,11 +517,11 @@ namespace Velverix.AWS
         {
             if (CurrentState == EAmazonS3State.ReadyToUse)
             {
-                m_amazonS3Service.UploadDirectory(bucketName, uploadPath, directoryPath, recursively, searchPattern, cannedACL, new S3UploadDirectoryEventHandler((success, downloadKey) =>
+                m_amazonS3Service.UploadDirectory(bucketName, uploadPath, directoryPath, recursively, searchPattern, cannedACL, new S3UploadDirectoryEventHandler((success, uploadedDirectoryPath) =>
                 {
                     if(onUploadDirectoryHandler != null)
                     {
-                        onUploadDirectoryHandler(success, downloadKey);
+                        onUploadDirectoryHandler(success, uploadedDirectoryPath);
                     }
                 }));
             }
