@@ -117,8 +117,7 @@ namespace Amazon.Runtime.Internal.Transform
 
         System.IO.Stream CreateStreamFromByteArray(Byte[] data)
         {
-            MemoryStream memoryStream = new MemoryStream(data);
-            return memoryStream;
+            return new MemoryStream(data);
         }
     }
 }
