@@ -269,7 +269,7 @@ namespace Velverix.AWS
         /// </summary>
         /// <param name="bucketName">The name of the bucket, must be in lowercase and not under 3 characters long. Source: http://docs.aws.amazon.com/AmazonS3/latest/dev/BucketRestrictions.html </param>
         /// <param name="objectName">The name of the object. This must include any postfixed paths in the S3 server, e.g. images/cat.jpg.</param>
-        /// <param name="onDeleteFileHandler">Optional parameter. This gets invoked when the object (file) delete request has successfully gone through the AWS server. With this param it first has to be verified that the server can fulfull the request and has deleted the bucket, this event doesn't ensure that!</param>
+        /// <param name="onDeleteObjectHandler">Optional parameter. This gets invoked when the object (file) delete request has successfully gone through the AWS server. With this param it first has to be verified that the server can fulfull the request and has deleted the bucket, this event doesn't ensure that!</param>
         public void DeleteFile(string bucketName, string objectName, S3DeleteFileEventHandler onDeleteObjectHandler)
         {
             try
@@ -311,7 +311,7 @@ namespace Velverix.AWS
         /// Deletes all files in a bucket.
         /// </summary>
         /// <param name="bucketName">The name of the bucket, must be in lowercase and not under 3 characters long. Source: http://docs.aws.amazon.com/AmazonS3/latest/dev/BucketRestrictions.html </param>
-        /// <param name="onDeleteFileHandler">Optional parameter. This gets invoked when all the objects were successfully deleted.</param>
+        /// <param name="onDone">Optional parameter. This gets invoked when all the objects were successfully deleted.</param>
         private void DeleteAllFiles(string bucketName, Action<bool> onDone)
         {
             try
@@ -547,7 +547,7 @@ namespace Velverix.AWS
         /// </summary>
         /// <param name="bucketName">The name of the bucket.</param>
         /// <param name="key">Unique key to identify the download.</param>
-        /// <param name="onDownloadStreanEventHandler">This gets invoked when the download is finished either in success or failure. The stream parameter is an empty stream if the download fails.</param>
+        /// <param name="onDownloadStreanEventHandler">This gets invoked when the download is finished either in success or failure. The stream parameter is null if the download fails.</param>
         public void DownloadStream(string bucketName, string key, S3DownloadStreamEventHandler onDownloadStreanEventHandler)
         {
             bool added = false;
