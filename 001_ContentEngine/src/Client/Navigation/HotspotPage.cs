@@ -73,7 +73,7 @@ namespace Client.Navigation
                 Request = new PageRequest(ID, typedArgs),
                 Name = "Hologram (" + typedArgs.item.Get().hologramID + ")",
                 Content = new HotspotPageContent() { item = typedArgs.item.Get() },
-                Context = new PageContext(2, null)
+                Context = new PageContext((int)FlowLayers.Popups, null)
             };
             
             return page;

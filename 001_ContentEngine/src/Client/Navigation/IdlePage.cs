@@ -63,7 +63,7 @@ namespace Client.Navigation
             page.Request = new PageRequest(ID, typedArgs);
             page.Name = "Idle";
             page.Content = new IdlePageContent();
-            page.Context = new PageContext(1, null);
+            page.Context = new PageContext((int)FlowLayers.Content, null);
             // This downstream entry is how idle leads on to the floor video. The string must match
             // VideoPageProvider.ID.
             page.Context.DownstreamPages.Add(new PageRequest("VideoPage", new VideoPageArgs()));

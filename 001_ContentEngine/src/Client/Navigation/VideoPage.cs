@@ -73,7 +73,7 @@ namespace Client.Navigation
                 Request = new PageRequest(ID, typedArgs),
                 Name = "Floor Video",
                 Content = new VideoPageContent() { Video = new ScalarReference<VideoAsset>((IPoco)content) },
-                Context = new PageContext(1, new PageRequest("IdlePage", new IdlePageArgs()))
+                Context = new PageContext((int)FlowLayers.Content, new PageRequest("IdlePage", new IdlePageArgs()))
             };
 
             return page;
