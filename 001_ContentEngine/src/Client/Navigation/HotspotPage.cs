@@ -68,15 +68,13 @@ namespace Client.Navigation
             var typedArgs = (HotspotPageArgs)args;
 
             // The item is resolved twice, once for the name and once for the content.
-            var page = new NavigationPage()
+            return new NavigationPage()
             {
                 Request = new PageRequest(ID, typedArgs),
                 Name = "Hologram (" + typedArgs.item.Get().hologramID + ")",
                 Content = new HotspotPageContent() { item = typedArgs.item.Get() },
                 Context = new PageContext((int)FlowLayers.Popups, null)
             };
-            
-            return page;
         }
     }
 }

@@ -15,8 +15,7 @@ namespace Client.Navigation
 
         protected override Dictionary<string, string> ToArgs()
         {
-            var argD = new Dictionary<string, string>();
-            return argD;
+            return new Dictionary<string, string>();
         }
     }
 

@@ -18,8 +18,7 @@ namespace Client.Navigation
 
         protected override Dictionary<string, string> ToArgs()
         {
-            var argD = new Dictionary<string, string>();
-            return argD;
+            return new Dictionary<string, string>();
         }
     }
 
@@ -68,15 +67,13 @@ namespace Client.Navigation
             // reference is built from null.
             var content = repo.GetAllWithTag<VideoAsset>(VideoTag).FirstOrDefault();
 
-            var page = new NavigationPage()
+            return new NavigationPage()
             {
                 Request = new PageRequest(ID, typedArgs),
                 Name = "Floor Video",
                 Content = new VideoPageContent() { Video = new ScalarReference<VideoAsset>((IPoco)content) },
                 Context = new PageContext((int)FlowLayers.Content, new PageRequest("IdlePage", new IdlePageArgs()))
             };
-
-            return page;
 
         }
     }
