@@ -71,7 +71,7 @@ namespace Client.Navigation
             {
                 Request = new PageRequest(ID, typedArgs),
                 Name = "Floor Video",
-                Content = new VideoPageContent() { Video = new ScalarReference<VideoAsset>((IPoco)content) },
+                Content = new VideoPageContent() { Video = new ScalarReference<VideoAsset>(content) },
                 Context = new PageContext((int)FlowLayers.Content, new PageRequest("IdlePage", new IdlePageArgs()))
             };
 
