@@ -385,7 +385,7 @@ namespace PELVENIX
 
             if(roundToInt)
             {
-                return new Vector2((float)Mathf.RoundToInt(x), (float)Mathf.RoundToInt(y));
+                return new Vector2(Mathf.RoundToInt(x), Mathf.RoundToInt(y));
             }
             else
             {
