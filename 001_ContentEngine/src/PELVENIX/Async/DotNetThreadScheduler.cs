@@ -139,8 +139,7 @@ namespace PELVENIX.Async
 		{
 			if (namedTasks.ContainsKey(taskName))
 			{
-				var dt = namedTasks[taskName];
-				delayedTasks.Remove(dt);
+				delayedTasks.Remove(namedTasks[taskName]);
 				namedTasks.Remove(taskName);
 			}
 		}
