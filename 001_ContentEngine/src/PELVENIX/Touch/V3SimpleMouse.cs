@@ -49,8 +49,7 @@ namespace PELVENIX.Touch
                     else
                     {
                         var prefab = Resources.Load<V3SimpleMouse>(PrefabPath);
-                        var go = Instantiate(prefab);
-                        m_Instance = go;
+                        m_Instance = Instantiate(prefab);
                     }
                     DontDestroyOnLoad(m_Instance.gameObject);
                 }
