@@ -102,8 +102,7 @@ namespace ContentEngine.Unity {
             // variant by CID. If no such file exists, the default language file is used.
             if (variantName != null)
             {
-                var name = variantName as string;
-                var v = CE.Data.GetAllOfType<Variant>().Where(p => p.Name == name).FirstOrDefault();
+                var v = CE.Data.GetAllOfType<Variant>().Where(p => p.Name == variantName).FirstOrDefault();
 
                 if (v != null)
                 {
@@ -115,7 +114,7 @@ namespace ContentEngine.Unity {
                         fInfo = otherFile;
                     } else
                     {
-                        Debug.LogWarning("Request for asset variant " + name + " on " + asset.Name + " could not be found.");
+                        Debug.LogWarning("Request for asset variant " + variantName + " on " + asset.Name + " could not be found.");
                     }
                 }
             }
