@@ -99,7 +99,7 @@ namespace ContentEngine.Unity {
             }
 
             // Finds the variant by name, then the file that is tied to both this asset and that
-            // variant by CID. If no such file exists, the default language file is used.
+            // variant by CID. If no such file exists, the current language's file is used.
             if (variantName != null)
             {
                 var v = CE.Data.GetAllOfType<Variant>().Where(p => p.Name == variantName).FirstOrDefault();
