@@ -344,8 +344,7 @@ namespace ContentEngine.Services.Sync
                     var fs = new FileStream(downloadDest, FileMode.CreateNew);
                     AsyncRequest.Get(remoteFile.Value.path.Replace(" ", "%20"), fs, delegate(Stream s, long byteCount, string msg)
                     {
-                        FileStream streamObj = (FileStream)s;
-                        streamObj.Close();
+                        s.Close();
 
                         // A bytecount of 0 means the size is unknown, so any downloaded length is
                         // accepted.
