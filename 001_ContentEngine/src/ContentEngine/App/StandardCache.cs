@@ -141,8 +141,7 @@ namespace ContentEngine.App
 
             CacheItems[key] = value;
 
-            var poco = new IPoco[] { value };
-            Store.Save(poco);
+            Store.Save(new IPoco[] { value });
         }
 
         public void Add(KeyValuePair<Guid, IPoco> item)
