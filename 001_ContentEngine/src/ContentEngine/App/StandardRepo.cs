@@ -196,8 +196,7 @@ namespace ContentEngine.App
             }
             else
             {
-                string msg = "Syncer is not configured for this Repo";
-                throw new Exception(msg);
+                throw new Exception("Syncer is not configured for this Repo");
             }
         }
 
@@ -209,8 +208,7 @@ namespace ContentEngine.App
             }
             else
             {
-                string msg = "Syncer is not configured for this Repo";
-                throw new Exception(msg);
+                throw new Exception("Syncer is not configured for this Repo");
             }
         }
 
