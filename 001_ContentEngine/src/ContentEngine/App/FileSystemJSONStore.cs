@@ -284,8 +284,7 @@ namespace ContentEngine.App
             {
                 try
                 {
-                    Guid guid = new Guid(fileName);
-                    return guid;
+                    return new Guid(fileName);
                 }
                 catch { }
             }
