@@ -170,8 +170,7 @@ namespace ContentEngine.Services.Sync
         {
             if (SyncProgress != null)
             {
-                float currProgress = SyncPercentComplete;
-                SyncProgress(currProgress);
+                SyncProgress(SyncPercentComplete);
             }
         }
 
