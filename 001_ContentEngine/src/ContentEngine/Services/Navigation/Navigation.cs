@@ -124,9 +124,7 @@ namespace ContentEngine.Services.Navigation
                     }
                 }
             }
-            PageRequest r = new PageRequest(pageType, args);
-
-            return r;
+            return new PageRequest(pageType, args);
         }
     }
 
