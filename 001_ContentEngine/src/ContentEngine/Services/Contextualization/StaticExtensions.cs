@@ -16,8 +16,7 @@ namespace ContentEngine.Services.Contextualization
             {
                 return null;
             }
-            var tagGroup = storeSettings.TagGroups[tierIndex].Get();
-            return tagGroup;
+            return storeSettings.TagGroups[tierIndex].Get();
         }
 
         public static IList<string> GetAllRegionTags(this IPoco poco, IRepo<IPoco, Guid> repo)
