@@ -222,8 +222,7 @@ namespace ContentEngine.JsonNetHelpers
             T target = Create(objectType, jObject);
 
             // Populate the object properties
-            JsonReader objectReader = jObject.CreateReader();
-            serializer.Populate(objectReader, target);
+            serializer.Populate(jObject.CreateReader(), target);
             return target;
         }
 
