@@ -335,7 +335,7 @@ namespace ContentEngine.App
                             {
                                 var fi = new FileInfo(fullPath);
 
-                                var rec = new FileCacheHandlerRecord
+                                return new FileCacheHandlerRecord
                                 {
                                     path = fullPath,
                                     extension = fi.Extension,
@@ -344,8 +344,6 @@ namespace ContentEngine.App
                                     bytecount = fi.Length,
                                     updateTimeUTC = fi.LastWriteTimeUtc,
                                 };
-
-                                return rec;
                             }
                             catch { }
                         }
