@@ -41,9 +41,7 @@ namespace ContentEngine.Core
 
         public List<IPoco> GetByType(Type type)
         {
-            var rVal =
-                Cache.Where(i => type.IsInstanceOfType(i.Value)).Select(i => i.Value).ToList();
-            return rVal;
+            return Cache.Where(i => type.IsInstanceOfType(i.Value)).Select(i => i.Value).ToList();
         }
 
         public List<C> GetByType<C>(C thisType)
@@ -53,9 +51,7 @@ namespace ContentEngine.Core
 
         public List<T> GetByType<T>()
         {
-            var rVal =
-                Cache.Where(i => i.Value is T).Select(i => i.Value).Cast<T>().ToList();
-            return rVal;
+            return Cache.Where(i => i.Value is T).Select(i => i.Value).Cast<T>().ToList();
         }
 
         public ICache<IPoco, Guid> Cache { get; set; }
@@ -111,8 +107,7 @@ namespace ContentEngine.Core
 
         public IPoco Get(Guid identifier)
         {
-            var rVal = Cache[identifier];
-            return rVal;
+            return Cache[identifier];
         }
 
         public T2 Get<T2>(Guid identifier) where T2 : class, IPoco
