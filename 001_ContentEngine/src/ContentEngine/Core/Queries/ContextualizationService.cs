@@ -19,8 +19,7 @@ namespace ContentEngine.Core.Queries
                 return Guid.Empty;
             }
 
-            var uid = poco.UID;
-            return uid;
+            return poco.UID;
         }
 
         public static void SetCID(this IPoco poco, Guid CID)
@@ -36,7 +35,7 @@ namespace ContentEngine.Core.Queries
 
         public static IList<T> GetAllContextualizedOfType<T>(IRepo<IPoco, Guid> repo, IList<IPoco> allPocos) where T : IPoco
         {
-            return SelectRelevant<T>(repo, allPocos.Cast<IPoco>().ToList(), ContextFlags);
+            return SelectRelevant<T>(repo, allPocos.ToList(), ContextFlags);
         }
 
         public static IList<T> GetAllContextualizedWithTag<T>(IRepo<IPoco, Guid> repo, IList<IPoco> allPocos, string tag) where T : IPoco
@@ -47,22 +46,19 @@ namespace ContentEngine.Core.Queries
 
         public static IList<T> GetVersions<T>(IList<IPoco> allPocos, Guid CID) where T : IPoco
         {
-            var versions = allPocos.Where(p => p is T && GetCID(p) == CID).Cast<T>().ToList();
-            return versions;
+            return allPocos.Where(p => p is T && GetCID(p) == CID).Cast<T>().ToList();
         }
 
         public static IDictionary<Guid, IList<T>> GetAllVersionsOfType<T>(IList<IPoco> allPocos) where T : IPoco
         {
             var pocos = allPocos.Where(p => p is T).Cast<T>().ToList();
-            var returnVal = GroupPocosByCID<T>(pocos);
-            return returnVal;
+            return GroupPocosByCID<T>(pocos);
         }
 
         public static IDictionary<Guid, IList<T>> GetAllVersionswithTag<T>(IList<IPoco> allPocos, string tag) where T : IPoco
         {
             var pocos = allPocos.Where(p => p is T && ((p.SysTags != null && p.SysTags.Contains(tag)) || (p.ContentTags != null && p.ContentTags.Contains(tag)))).Cast<T>().ToList();
-            var returnVal = GroupPocosByCID<T>(pocos);
-            return returnVal;
+            return GroupPocosByCID<T>(pocos);
         }
 
         public static IDictionary<Guid, IList<T>> GroupPocosByCID<T>(IList<T> pocos) where T : IPoco
@@ -91,14 +87,12 @@ namespace ContentEngine.Core.Queries
             {
                 return default(T);
             }
-            var returnVal = versions.Aggregate((i1, i2) =>
+            return versions.Aggregate((i1, i2) =>
             {
                 var i1Score = GetVersionRelevanceScore(repo, currentContextTags, i1);
                 var i2Score = GetVersionRelevanceScore(repo, currentContextTags, i2);
-                var rVal = (i1Score > i2Score || (i1Score == i2Score && i1.UID.CompareTo(i2.UID) > 0)) ? i1 : i2;
-                return rVal;
+                return (i1Score > i2Score || (i1Score == i2Score && i1.UID.CompareTo(i2.UID) > 0)) ? i1 : i2;
             });
-            return returnVal;
         }
 
         public static IList<T> SelectRelevant<T>(IRepo<IPoco, Guid> repo, IList<IPoco> pocos, List<string> currentContextTags) where T : IPoco
