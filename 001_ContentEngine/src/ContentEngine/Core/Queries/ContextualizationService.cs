@@ -97,8 +97,8 @@ namespace ContentEngine.Core.Queries
 
         public static IList<T> SelectRelevant<T>(IRepo<IPoco, Guid> repo, IList<IPoco> pocos, List<string> currentContextTags) where T : IPoco
         {
-            var pocosByCID = pocos.Where(p => p is T).Cast<T>().ToList();
-            var groupedByCID = GroupPocosByCID<T>(pocosByCID);
+            var pocosOfType = pocos.Where(p => p is T).Cast<T>().ToList();
+            var groupedByCID = GroupPocosByCID<T>(pocosOfType);
             var rVal = new List<T>();
             foreach (var kvp in groupedByCID)
             {
