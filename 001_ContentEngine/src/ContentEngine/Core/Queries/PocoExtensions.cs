@@ -63,14 +63,12 @@ namespace ContentEngine.Core.Queries
 
             // combine all queries, then traverse results lists, converting each into IPoco[]
             // then Distinct(), then filter nulls out
-            var pocoArray = queryValuesA.Concat(queryValuesB).Concat(queryValuesC)
+            return queryValuesA.Concat(queryValuesB).Concat(queryValuesC)
                             .Where(q => q.Results != null)
-                            .SelectMany(q => q.Results.Cast<IPoco>())
+                            .SelectMany(q => q.Results)
                             .Distinct()
                             .Where(p => p != null)
                             .ToArray();
-
-            return pocoArray;
         }
 
         static MemberInfo[] GetQueryMembers(Type t)
@@ -190,13 +188,11 @@ namespace ContentEngine.Core.Queries
         {
             if (member is PropertyInfo)
             {
-                var val = ((PropertyInfo)member).GetValue(obj, null);
-                return val;
+                return ((PropertyInfo)member).GetValue(obj, null);
             }
             else if (member is FieldInfo)
             {
-                var val = ((FieldInfo)member).GetValue(obj);
-                return val;
+                return ((FieldInfo)member).GetValue(obj);
             }
 
             return null;
