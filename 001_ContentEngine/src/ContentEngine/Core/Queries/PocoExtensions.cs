@@ -40,13 +40,13 @@ namespace ContentEngine.Core.Queries
             var queryIDictionaryMembers = GetQueryIDictionaryMembers(poco.GetType());
 
             // traverse query members
-            var queryValuesA = from m in queryMembers
+            var queryValues = from m in queryMembers
                                select GetValue(poco, m) into o
                                where o != null
                                select (IQuery)o;
 
             // traverse querylist members
-            var queryValuesB = from m in queryIListMembers
+            var queryListValues = from m in queryIListMembers
                                select (IEnumerable)GetValue(poco, m) into e
                                where e != null
                                from o in e.Cast<IQuery>()
@@ -54,7 +54,7 @@ namespace ContentEngine.Core.Queries
                                select o;
 
             // traverse queryiDictionary members
-            var queryValuesC = from m in queryIDictionaryMembers
+            var queryDictionaryValues = from m in queryIDictionaryMembers
                                select (IDictionary)GetValue(poco, m) into d
                                where d != null
                                from o in d.Values.Cast<IQuery>()
@@ -63,7 +63,7 @@ namespace ContentEngine.Core.Queries
 
             // combine all queries, then traverse results lists, converting each into IPoco[]
             // then Distinct(), then filter nulls out
-            return queryValuesA.Concat(queryValuesB).Concat(queryValuesC)
+            return queryValues.Concat(queryListValues).Concat(queryDictionaryValues)
                             .Where(q => q.Results != null)
                             .SelectMany(q => q.Results)
                             .Distinct()
