@@ -64,7 +64,7 @@ namespace ContentEngine.Core.Caches
 
             if (AddPending.Count > 0)
             {
-                Store.Save(AddPending.Select(a => a).ToList());
+                Store.Save(AddPending.ToList());
             }
 
             DeletePending.Clear();

@@ -27,8 +27,7 @@ namespace ContentEngine.Core.Caches{
 
             // Load() runs once here; items added to the store later are not picked up by this
             // cache.
-            var allItems = store.Load().Select(i=>{return i;});
-            this.CacheItems = allItems.Cast<IPoco>().ToList();
+            this.CacheItems = store.Load().ToList();
         }
 
         System.Collections.IEnumerator
