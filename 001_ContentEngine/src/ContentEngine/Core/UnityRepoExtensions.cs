@@ -43,8 +43,7 @@ namespace ContentEngine.Core
 
 		public static IPoco CreatePoco(this IRepo<IPoco, Guid> repo, Type t, bool temp, bool local)
 		{
-			var id = Guid.NewGuid();
-			return CreatePoco(repo, t, id, temp, local);
+			return CreatePoco(repo, t, Guid.NewGuid(), temp, local);
 		}
 
 		public static T GetDataBlock<T>(this IRepo<IPoco, Guid> repo, Guid dataBlockId) where T : class, IPoco { return GetDataBlock<T>(repo, dataBlockId, false); }

@@ -38,9 +38,7 @@ namespace ContentEngine.Core.References
             get
             {
                 // Callers always get a list, empty when nothing matches.
-                List<T> val = this.Get() ?? new List<T>();
-
-                return val;
+                return this.Get() ?? new List<T>();
             }
         }
 
