@@ -28,9 +28,9 @@ namespace ContentEngine.Core.Helpers
             {
                 // The tag is checked first so that a constructor which already sets it does not
                 // add it twice.
-                if (poco.SysTags == null || !poco.SysTags.Contains("sys_temporary"))
+                if (poco.SysTags == null || !poco.SysTags.Contains(Tag.sys_temporary))
                 {
-                    poco.AddSysTags(new string[] { "sys_temporary" });
+                    poco.AddSysTags(new string[] { Tag.sys_temporary });
                 }
             }
 
@@ -66,9 +66,9 @@ namespace ContentEngine.Core.Helpers
 
             if (copy != null)
             {
-                if (copy.SysTags == null || !copy.SysTags.Contains("sys_temporary"))
+                if (copy.SysTags == null || !copy.SysTags.Contains(Tag.sys_temporary))
                 {
-                    copy.AddSysTags(new string[] { "sys_temporary" });
+                    copy.AddSysTags(new string[] { Tag.sys_temporary });
                 }
             }
 

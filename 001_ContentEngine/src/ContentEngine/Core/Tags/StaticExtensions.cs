@@ -13,7 +13,7 @@ namespace ContentEngine.Core.Tags
         public static void MakeTemporary(this IPoco poco)
         {
             // CopyFrom keeps sys_temporary even when it overwrites tags.
-            poco.AddSysTags("sys_temporary");
+            poco.AddSysTags(Tag.sys_temporary);
         }
 
         #region Sys Tags
