@@ -129,40 +129,40 @@ namespace ContentEngine.Core
 		/// Serializes every block to JSON on each call, so the cost grows with the total size of
 		/// all blocks.
 		/// </summary>
-		public static List<IPoco> SearchBlocks(this IRepo<IPoco, Guid> repo, string stringToSearchFor, string specificPropertyName, bool allowPartialMatch, bool ignoreRootProperties, bool kSensitive)
+		public static List<IPoco> SearchBlocks(this IRepo<IPoco, Guid> repo, string stringToSearchFor, string specificPropertyName, bool allowPartialMatch, bool ignoreRootProperties, bool caseSensitive)
 		{
 			var results = new List<IPoco>();
 			var blocks = CE.Data.GetAllOfType<IPoco>();
 			for (var i = 0; i < blocks.Count; i++) {
 				var block = blocks[i];
 				var json = JObject.FromObject(block, Json.Serializer);
-				if (SearchBlock(json, stringToSearchFor, specificPropertyName, allowPartialMatch, ignoreRootProperties, kSensitive)) results.Add(block);
+				if (SearchBlock(json, stringToSearchFor, specificPropertyName, allowPartialMatch, ignoreRootProperties, caseSensitive)) results.Add(block);
 			}
 
 			return results;
 		}
 
-		static bool SearchBlock(object jsonStringOrPOCO, string stringToSearchFor, string specificPropertyName, bool allowPartialMatch, bool ignoreRootProperties, bool kSensitive)
+		static bool SearchBlock(object jsonStringOrPOCO, string stringToSearchFor, string specificPropertyName, bool allowPartialMatch, bool ignoreRootProperties, bool caseSensitive)
 		{
 			if (jsonStringOrPOCO != null) {
 				JObject obj = jsonStringOrPOCO is JObject
 					? (JObject) jsonStringOrPOCO
 					: JObject.Parse(jsonStringOrPOCO.ToString());
-				return SearchJObject(obj, stringToSearchFor, specificPropertyName, allowPartialMatch, ignoreRootProperties, true, kSensitive);
+				return SearchJObject(obj, stringToSearchFor, specificPropertyName, allowPartialMatch, ignoreRootProperties, true, caseSensitive);
 			}
 
 			return false;
 		}
 
-		static bool SearchJObject(JObject obj, string stringToSearchFor, string specificPropertyName, bool allowPartialMatch, bool ignoreRootProperties, bool isRoot, bool kSensitive)
+		static bool SearchJObject(JObject obj, string stringToSearchFor, string specificPropertyName, bool allowPartialMatch, bool ignoreRootProperties, bool isRoot, bool caseSensitive)
 		{
 			foreach (var prop in obj.Properties()) {
-				if (SearchJProperty(prop, stringToSearchFor, specificPropertyName, allowPartialMatch, ignoreRootProperties, isRoot, kSensitive)) return true;
+				if (SearchJProperty(prop, stringToSearchFor, specificPropertyName, allowPartialMatch, ignoreRootProperties, isRoot, caseSensitive)) return true;
 			}
 			return false;
 		}
 
-		static bool SearchJProperty(JProperty prop, string stringToSearchFor, string specificPropertyName, bool allowPartialMatch, bool ignoreRootProperties, bool isRoot, bool kSensitive)
+		static bool SearchJProperty(JProperty prop, string stringToSearchFor, string specificPropertyName, bool allowPartialMatch, bool ignoreRootProperties, bool isRoot, bool caseSensitive)
 		{
 			if (prop.Value != null) {
 				// String properties whose name starts with "_" are never matched.
@@ -175,24 +175,24 @@ namespace ContentEngine.Core
 						// With ignoreRootProperties set, only strings nested inside objects or
 						// arrays are compared.
 						if (!ignoreRootProperties || !isRoot) {
-							if (SearchStringCompare(stringToSearchFor, propertyValue, kSensitive, allowPartialMatch)) return true;
+							if (SearchStringCompare(stringToSearchFor, propertyValue, caseSensitive, allowPartialMatch)) return true;
 						}
 					}
 				} else if (prop.Value.Type == JTokenType.Object) //nested
 				{
 					// This returns straight away, so a nested object with no match stops the scan
 					// of the remaining sibling properties.
-					return SearchJObject((JObject) prop.Value, stringToSearchFor, specificPropertyName, allowPartialMatch, ignoreRootProperties, false, kSensitive);
+					return SearchJObject((JObject) prop.Value, stringToSearchFor, specificPropertyName, allowPartialMatch, ignoreRootProperties, false, caseSensitive);
 				} else if (prop.Value.Type == JTokenType.Array) //nested
 				{
-					return SearchJArray((JArray) prop.Value, prop.Name, stringToSearchFor, specificPropertyName, allowPartialMatch, ignoreRootProperties, false, kSensitive);
+					return SearchJArray((JArray) prop.Value, prop.Name, stringToSearchFor, specificPropertyName, allowPartialMatch, ignoreRootProperties, false, caseSensitive);
 				}
 			}
 
 			return false;
 		}
 
-		static bool SearchJArray(JArray arr, string arrayProperty, string stringToSearchFor, string specificPropertyName, bool allowPartialMatch, bool ignoreRootProperties, bool isRoot, bool kSensitive)
+		static bool SearchJArray(JArray arr, string arrayProperty, string stringToSearchFor, string specificPropertyName, bool allowPartialMatch, bool ignoreRootProperties, bool isRoot, bool caseSensitive)
 		{
 			for (var i = 0; i < arr.Count; i++) {
 				JToken item = arr[i];
@@ -204,32 +204,32 @@ namespace ContentEngine.Core
 						var propertyValue = item.ToString();
 
 						if (!ignoreRootProperties || !isRoot) {
-							if (SearchStringCompare(stringToSearchFor, propertyValue, kSensitive, allowPartialMatch)) return true;
+							if (SearchStringCompare(stringToSearchFor, propertyValue, caseSensitive, allowPartialMatch)) return true;
 						}
 					}
 				} else if (item.Type == JTokenType.Array) //nested
 				{
-					if (SearchJArray((JArray) arr[i], arrayProperty, stringToSearchFor, specificPropertyName, allowPartialMatch, ignoreRootProperties, false, kSensitive)) return true;
+					if (SearchJArray((JArray) arr[i], arrayProperty, stringToSearchFor, specificPropertyName, allowPartialMatch, ignoreRootProperties, false, caseSensitive)) return true;
 				} else if (item.Type == JTokenType.Object) //nested
 				{
-					if (SearchJObject((JObject) arr[i], stringToSearchFor, specificPropertyName, allowPartialMatch, ignoreRootProperties, false, kSensitive)) return true;
+					if (SearchJObject((JObject) arr[i], stringToSearchFor, specificPropertyName, allowPartialMatch, ignoreRootProperties, false, caseSensitive)) return true;
 				}
 			}
 
 			return false;
 		}
 
-		static bool SearchStringCompare(string stringToSearchFor, string stringToSearchIn, bool kSensitive, bool allowPartialMatch)
+		static bool SearchStringCompare(string stringToSearchFor, string stringToSearchIn, bool caseSensitive, bool allowPartialMatch)
 		{
 			var resultIs = false;
 			if (allowPartialMatch) {
 				// A partial match tests whether the search text occurs anywhere in the value.
-				// kSensitive chooses between current-culture case-sensitive and case-insensitive
+				// caseSensitive chooses between current-culture case-sensitive and case-insensitive
 				// comparison.
-				var r = stringToSearchIn.IndexOf(stringToSearchFor, kSensitive ? StringComparison.CurrentCulture : StringComparison.CurrentCultureIgnoreCase);
+				var r = stringToSearchIn.IndexOf(stringToSearchFor, caseSensitive ? StringComparison.CurrentCulture : StringComparison.CurrentCultureIgnoreCase);
 				if (r >= 0) resultIs = true;
 			} else {
-				var result = string.Compare(stringToSearchIn, stringToSearchFor, kSensitive ? StringComparison.CurrentCulture : StringComparison.CurrentCultureIgnoreCase);
+				var result = string.Compare(stringToSearchIn, stringToSearchFor, caseSensitive ? StringComparison.CurrentCulture : StringComparison.CurrentCultureIgnoreCase);
 				resultIs = result == 0;
 			}
 
