@@ -38,13 +38,13 @@ public class ButtonsAnimation : AnimationBase2
         }
     }
 
-    private void Button_Click(SimpleButton hotspotItem)
+    private void Button_Click(SimpleButton button)
     {
         // Killing first lets repeated clicks restart from the start position instead of drifting:
         // the button drops 15 units and eases back over 0.35 s.
-        hotspotItem.GetComponent<RectTransform>().DOKill();
-        hotspotItem.GetComponent<RectTransform>().anchoredPosition = new Vector2(hotspotItem.cachedStartPosition.x, hotspotItem.cachedStartPosition.y - 15);
-        hotspotItem.GetComponent<RectTransform>().DOAnchorPos(hotspotItem.cachedStartPosition, 0.35f).SetEase(Ease.OutQuad);
+        button.GetComponent<RectTransform>().DOKill();
+        button.GetComponent<RectTransform>().anchoredPosition = new Vector2(button.cachedStartPosition.x, button.cachedStartPosition.y - 15);
+        button.GetComponent<RectTransform>().DOAnchorPos(button.cachedStartPosition, 0.35f).SetEase(Ease.OutQuad);
     }
 
     public override ARChromeUI.ScanState currentScanState
