@@ -149,7 +149,7 @@ public class AnimationBase : MonoBehaviour
         public Tweener Move(Vector3 move, float time)
         {
             // Only x and y are used, as an anchored position; z is dropped.
-            tweener_move = this.target.rectTransform.DOAnchorPos((Vector2)move, time);
+            tweener_move = this.target.rectTransform.DOAnchorPos(move, time);
             return tweener_move;
         }
 
