@@ -81,9 +81,7 @@ public class ControlPanelPageController : PageController
 			DateTime? lastSyncTime = AppLocalData.Get().LastSyncTime;
 			if(lastSyncTime != null)
 			{
-				DateTime timeNow = DateTime.Now;
-				DateTime lastTime = (DateTime)lastSyncTime;
-				TimeSpan deltaTime = timeNow.Subtract(lastTime);
+				TimeSpan deltaTime = DateTime.Now.Subtract((DateTime)lastSyncTime);
 
 				GetUI<ControlPanelUI>().SetLastUpdateText(ToAgoString(deltaTime));
 			}
