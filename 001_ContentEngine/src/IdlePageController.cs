@@ -30,8 +30,6 @@ public class IdlePageController : PageController
         var items = ContentEngine.App.CE.Data.GetAllOfType<ARHotspotItem>().ToList();
         items = items.OrderBy(element => element.index).ToList();
 
-        var data = Content;
-
 
         // Each call moves its UI to the end of the sibling list, so this order fixes the draw
         // order and leaves VideoLaunchUI on top.
@@ -87,8 +85,7 @@ public class IdlePageController : PageController
         GetUI<ARUI>().canvasScaler = GetUI<ARUI>().canvas.GetComponent<CanvasScaler>();
         GetUI<ARUI>().cam = GetUI<ARUI>().canvas.worldCamera;
 
-        var c3 = ScheduleCoroutine(GetUI<ARUI>().DataBind(aruiData, animated));
-        yield return c3;
+        yield return ScheduleCoroutine(GetUI<ARUI>().DataBind(aruiData, animated));
 
         // Setting none first makes sure the later hidden assignment differs from the current
         // state. The setter ignores a repeated value and would not reach the animations.
@@ -130,8 +127,7 @@ public class IdlePageController : PageController
         StopRoutines();
         Debug.Log("Finish");
         // Passing a zero delay resets the overlay at once as the page finishes.
-        var c3 = ScheduleCoroutine(MarkerLostRoutine(0));
-        yield return c3;
+        yield return ScheduleCoroutine(MarkerLostRoutine(0));
     }
 
     public void StopRoutines()
@@ -276,8 +272,7 @@ public class IdlePageController : PageController
         App.DismissFlow(FlowLayers.Popups);
         GetUI<ARUI>().depthMaskCircleAnimation.currentAnimationState = DepthMaskCircleAnimation.AnimationState.Closed;
         GetUI<ARUI>().depthMaskCircleAnimation.Finish();
-        PageRequest request = new PageRequest("VideoPage", null);
-        App.Navigate(request);
+        App.Navigate(new PageRequest("VideoPage", null));
     }
 
     public override System.Type ContentType()
