@@ -224,7 +224,7 @@ public class ARChromeUI : UI
     /// Highlights the first button whose item matches by reference. If nothing matches, nothing
     /// changes.
     /// </summary>
-    public void ActivateButtomFromData(ScalarReference<ARHotspotItem> hotspotItem)
+    public void ActivateButtonFromData(ScalarReference<ARHotspotItem> hotspotItem)
     {
         foreach (SimpleButton so in butts)
         {

@@ -253,7 +253,7 @@ public class IdlePageController : PageController
         {
             // The chosen button is highlighted before navigating away. A later button click clears
             // the highlight.
-            GetUI<ARChromeUI>().ActivateButtomFromData(hotspotItem);
+            GetUI<ARChromeUI>().ActivateButtonFromData(hotspotItem);
             App.Navigate(request);
         }
         else
